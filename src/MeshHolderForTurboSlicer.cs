@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MeshHolderForTurboSlicer : MonoBehaviour
+{
+    /// <summary>
+    /// Holds the mesh used for slicing.
+    /// </summary>
+    public Mesh meshUsedForSlicing;   
+}
