@@ -35,7 +35,7 @@ public class MainLoop : GenericSingleton<MainLoop>
 
     [Header("Other References")]
     public SkinnedMeshRenderer PlayerMesh;
-    public LanreTiaAudioController AudioController;
+    public LaserSharpAudioController AudioController;
     public WeatherManager wheatherManager;
     public ThirdPersonCharacter player;
     public UIPanel ShutterPanel;
@@ -655,7 +655,7 @@ public class MainLoop : GenericSingleton<MainLoop>
 
     void initGameLoop()
     {
-        GenericSingleton<LanreTiaAchievementManager>.Instance.StartTimedAchievement();
+        GenericSingleton<LaserSharpAchievementManager>.Instance.StartTimedAchievement();
 
         resetPlayerForces();
 

@@ -32,8 +32,8 @@ public class OptionsUI : SlideInOutUI
     public void Init()
     {
         // The toggles mean "off", so each one shows the inverse of the stored "on" flag.
-        SoundOffTOggle.isOn = !PlayerDataManager.playerData.AudioLayerToggle[LanreTiaAudioController.EAudioLayer.Sound];
-        MusicOffToggle.isOn = !PlayerDataManager.playerData.AudioLayerToggle[LanreTiaAudioController.EAudioLayer.Music];
+        SoundOffTOggle.isOn = !PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Sound];
+        MusicOffToggle.isOn = !PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Music];
         VibrationOffToggle.isOn = !PlayerDataManager.playerData.IsVibrationOn;
 
         // Device details appear only when the loaded config enables them.
@@ -68,7 +68,7 @@ public class OptionsUI : SlideInOutUI
     {
         // isOn is the "off" state, so it equals the stored "on" flag only when the setting really
         // changes. When Init sets isOn to the inverse, the values differ and nothing is tracked.
-        if (isOn == PlayerDataManager.playerData.AudioLayerToggle[LanreTiaAudioController.EAudioLayer.Sound])
+        if (isOn == PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Sound])
         {
             GenericSingleton<AnalyticsManager>.Instance.TrackMenuSetting("Sound", !isOn);
         }
@@ -76,20 +76,20 @@ public class OptionsUI : SlideInOutUI
         MMVibrationManager.Haptic(HapticTypes.Selection);
 
         // The flag is saved before the audio is refreshed, so the controller reads the new value.
-        PlayerDataManager.playerData.AudioLayerToggle[LanreTiaAudioController.EAudioLayer.Sound] = !isOn;
+        PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Sound] = !isOn;
         PlayerDataManager.SavePlayerData();
         GenericSingleton<MainLoop>.Instance.AudioController.UpdateAudioSettings();
     }
 
     public void OnToggleMusic(bool isOn)
     {
-        if (isOn == PlayerDataManager.playerData.AudioLayerToggle[LanreTiaAudioController.EAudioLayer.Music])
+        if (isOn == PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Music])
         {
             GenericSingleton<AnalyticsManager>.Instance.TrackMenuSetting("Music", !isOn);
         }
 
         MMVibrationManager.Haptic(HapticTypes.Selection);
-        PlayerDataManager.playerData.AudioLayerToggle[LanreTiaAudioController.EAudioLayer.Music] = !isOn;
+        PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Music] = !isOn;
 
         PlayerDataManager.SavePlayerData();
         GenericSingleton<MainLoop>.Instance.AudioController.UpdateAudioSettings();
@@ -145,7 +145,7 @@ public class OptionsUI : SlideInOutUI
     public void OnClickRestore()
     {
         MMVibrationManager.Haptic(HapticTypes.Selection);
-        GenericSingleton<LanreTiaPurchaseManager>.Instance.RestorePurchases(() => { }, () => { });
+        GenericSingleton<LaserSharpPurchaseManager>.Instance.RestorePurchases(() => { }, () => { });
     }
 
     public void OnClickSolvenixLogo()

@@ -151,14 +151,15 @@ public class Platform : MonoBehaviour
     public int buildingMinDepth = 20;
     public float buildingRampNoneDensity = 0.5f;
     /// <summary>
-    /// None puts side pieces at both ends of a building, EndOnly keeps only the end ramp, and Both
-    /// keeps both ramps.
+    /// None puts side pieces at both ends of a building, EndOnly keeps only the end ramp, StartOnly
+    /// only the start ramp, and Both keeps both ramps.
     /// </summary>
     public enum BuildingRampType
     {
         None,
         Both,
-        EndOnly
+        EndOnly,
+        StartOnly
     }
     public BuildingRampType buildingRampType = BuildingRampType.Both;
     public float buildingHeightDiff = 0.1f; // differance between the Y of the base collider to the platform top

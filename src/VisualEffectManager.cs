@@ -1,5 +1,5 @@
 using DG.Tweening;
-using LaserSharpAchievementManager;
+using static LaserSharpAchievementManager;
 using MoreMountains.NiceVibrations;
 using NobleMuffins.TurboSlicer.Examples.TouchSlicer;
 using UnityEngine;

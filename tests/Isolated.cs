@@ -22,7 +22,9 @@ public static class Isolated
         {
             Type type = context.LoadFromAssemblyPath(typeof(Isolated).Assembly.Location).GetType(method.DeclaringType.FullName, true);
             MethodInfo copy = type.GetMethod(method.Name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            copy.Invoke(copy.IsStatic ? null : Activator.CreateInstance(type, true), null);
+            // Types named in saved files resolve to the fresh copies too.
+            using (context.EnterContextualReflection())
+                copy.Invoke(copy.IsStatic ? null : Activator.CreateInstance(type, true), null);
         }
         catch (TargetInvocationException e)
         {

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,5 +12,31 @@ public class StartTests
         config.Initialize();
         Assert.Equal((720, 1280), (Screen.width, Screen.height));
         Assert.False(Debug.unityLogger.logEnabled);
+    });
+
+    [Fact]
+    public void ANewSaveStartsOnTheMainMenuWithFiveHundredOrbs() => Isolated.Run(static () =>
+    {
+        Play.Clean("new");
+        Session game = Play.Start("new");
+        game.Wait(5);
+        string screen = game.Screen();
+        Assert.Contains("[MainMenu] Title \"MAIN MENU\"  Orbs \"500\"", screen);
+        Assert.Contains("[TapPanel] Hint \"TAP TO PLAY\"", screen);
+        Assert.DoesNotContain("Score", screen);
+        Assert.Equal(2, GameLoader.CurrentConfigIndex);
+        Assert.Empty(Engine.Errors);
+    });
+
+    [Fact]
+    public void ASavedProfileIsLoadedAndQuittingSavesIt() => Isolated.Run(static () =>
+    {
+        Play.Profile("saved", p => { p.TotalFragments = 1234; p.HighScore = 321; });
+        Session game = Play.Start("saved");
+        game.Wait(5);
+        Assert.Contains("Orbs \"1,234\"", game.Screen());
+        Assert.Contains("Score \"321\"", game.Screen());
+        game.Execute("quit");
+        Assert.Contains("DateTimeQuitApplication\":-", File.ReadAllText(Path.Combine(Play.Folder("saved"), "PlayerData.json")));
     });
 }

@@ -484,7 +484,24 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-            return t.IsClass && !t.IsAbstract && t.IsSerializable;
+            return t.IsClass && !t.IsAbstract && t.IsSerializable && t.Assembly != typeof(object).Assembly;
+        }
+
+        /// <summary>
+        /// As Unity's serializer leaves them: a script's serialized strings, lists, arrays and serializable
+        /// classes are never null, object references may be.
+        /// </summary>
+        internal static void InitializeSerialized(Component c)
+        {
+            if (c.GetType().Assembly == typeof(Engine).Assembly) return;
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
+            {
+                if (f.GetValue(c) != null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(c, "");
+                else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(t));
+            }
         }
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)

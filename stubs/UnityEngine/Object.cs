@@ -136,6 +136,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_GameObject = this;
             components.Add(c);
+            Engine.InitializeSerialized(c);
             c.Added();
             Engine.ComponentAdded(c);
             return c;
@@ -285,6 +286,8 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_Parent) return;
+            for (Transform a = p; a != null; a = a.m_Parent)
+                if (a == this) { Debug.LogError("Cannot make " + name + " a child of its own child " + p.name); return; }
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool wasActive = gameObject.activeInHierarchy;

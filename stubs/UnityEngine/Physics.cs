@@ -265,33 +265,32 @@ namespace UnityEngine
         {
             colliders.RemoveAll(c => !c.bound || c.destroyed);
             bodies.RemoveAll(b => !b.bound || b.destroyed);
-            var solids = colliders.FindAll(c => c.Active && !c.isTrigger);
+            var index = new Index(colliders.FindAll(c => c.Active));
             var owned = new Dictionary<Collider, Rigidbody>();
             foreach (Rigidbody body in bodies)
-                if (body.gameObject.activeInHierarchy)
+                if (body.gameObject.activeInHierarchy && (body.isKinematic || !Frozen(body)))
                     foreach (Collider c in body.GetComponentsInChildren<Collider>())
                         if (c.attachedRigidbody == body) owned[c] = body;
 
             var touching = new Dictionary<(int, int), (Collider, Collider)>();
             foreach (Rigidbody body in bodies.ToArray())
-                if (body.gameObject.activeInHierarchy && !body.isKinematic) Move(body, dt, solids, owned, touching);
+                if (body.gameObject.activeInHierarchy && !body.isKinematic && !Frozen(body)) Move(body, dt, index, owned, touching);
             foreach (var pair in touching)
                 if (!contacts.ContainsKey(pair.Key)) SendCollision(pair.Value.Item1, pair.Value.Item2);
             contacts = touching;
 
             var now = new Dictionary<(int, int), (Collider, Collider)>();
-            Collider[] all = colliders.ToArray();
             foreach (var own in new List<KeyValuePair<Collider, Rigidbody>>(owned))
             {
                 Collider a = own.Key;
                 if (!a.Active) continue;
                 Bounds ab = a.bounds;
-                foreach (Collider b in all)
+                foreach (Collider b in index.Near(ab))
                 {
-                    if (!b.Active || a == b || (!a.isTrigger && !b.isTrigger)) continue;
+                    if (a == b || (!a.isTrigger && !b.isTrigger)) continue;
                     if (owned.TryGetValue(b, out Rigidbody other) && other == own.Value) continue;
                     var key = Key(a, b);
-                    if (now.ContainsKey(key) || ignored.Contains(key) || !Overlap(ab, b.bounds, -1)) continue;
+                    if (now.ContainsKey(key) || ignored.Contains(key) || !Overlap(ab, b.bounds, -1) || !b.Active) continue;
                     now[key] = (a, b);
                     bool stay = overlaps.ContainsKey(key);
                     Trigger(a, b, stay ? "OnTriggerStay" : "OnTriggerEnter");
@@ -302,7 +301,39 @@ namespace UnityEngine
             overlaps = now;
         }
 
-        static void Move(Rigidbody body, float dt, List<Collider> solids, Dictionary<Collider, Rigidbody> owned,
+        static bool Frozen(Rigidbody body) => (body.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition;
+
+        /// <summary>The step's live colliders sorted along x, to find those near a box quickly.</summary>
+        sealed class Index
+        {
+            const float Wide = 50f;
+            readonly Collider[] sorted;
+            readonly float[] minX;
+            readonly List<Collider> wide = new List<Collider>();
+
+            public Index(List<Collider> live)
+            {
+                var narrow = new List<(float, Collider)>();
+                foreach (Collider c in live)
+                {
+                    Bounds b = c.bounds;
+                    if (b.size.x > Wide) wide.Add(c);
+                    else narrow.Add((b.min.x, c));
+                }
+                narrow.Sort((p, q) => p.Item1.CompareTo(q.Item1));
+                sorted = narrow.ConvertAll(p => p.Item2).ToArray();
+                minX = narrow.ConvertAll(p => p.Item1).ToArray();
+            }
+
+            public IEnumerable<Collider> Near(Bounds q)
+            {
+                foreach (Collider c in wide) yield return c;
+                int i = Array.BinarySearch(minX, q.min.x - Wide - 1f);
+                for (i = i < 0 ? ~i : i; i < sorted.Length && minX[i] <= q.max.x + 1f; i++) yield return sorted[i];
+            }
+        }
+
+        static void Move(Rigidbody body, float dt, Index index, Dictionary<Collider, Rigidbody> owned,
             Dictionary<(int, int), (Collider, Collider)> touching)
         {
             Vector3 v = body.velocity;
@@ -324,17 +355,25 @@ namespace UnityEngine
             {
                 Bounds box = mine[0].bounds;
                 foreach (Collider c in mine) box.Encapsulate(c.bounds);
+                Bounds reach = box;
+                reach.Encapsulate(box.center + v * dt);
+                reach.extents += Vector3.one * (v.magnitude * dt + 1f);
+                var solids = new List<Collider>();
+                foreach (Collider other in index.Near(reach))
+                {
+                    if (other.isTrigger || (owned.TryGetValue(other, out Rigidbody ob) && ob == body) || !other.bounds.Intersects(reach)) continue;
+                    bool ignore = false;
+                    foreach (Collider c in mine) if (ignored.Contains(Key(c, other))) ignore = true;
+                    if (!ignore) solids.Add(other);
+                }
                 foreach (int axis in new[] { 1, 0, 2 })
                 {
                     float d = v[axis] * dt;
                     Collider hit = null;
                     foreach (Collider other in solids)
                     {
-                        if (!other.Active || (owned.TryGetValue(other, out Rigidbody ob) && ob == body) || !Overlap(box, other.bounds, axis)) continue;
                         Bounds ob2 = other.bounds;
-                        bool ignore = false;
-                        foreach (Collider c in mine) if (ignored.Contains(Key(c, other))) ignore = true;
-                        if (ignore) continue;
+                        if (!Overlap(box, ob2, axis)) continue;
                         float gap = d >= 0 ? ob2.min[axis] - box.max[axis] : ob2.max[axis] - box.min[axis];
                         if (d >= 0 ? gap >= -Skin && gap <= d + Skin : gap <= Skin && gap >= d - Skin)
                         {

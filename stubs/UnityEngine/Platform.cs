@@ -166,25 +166,26 @@ namespace UnityEngine
     public static class Input
     {
         static Vector2? pressed, previous;
-        static bool releasing, began;
+        static bool releasing, began, ended;
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        static Touch current;
 
         public static void Press(Vector2 position)
         {
             pressed = position;
+            previous = null;
             began = true;
-            releasing = false;
+            releasing = ended = false;
         }
 
         public static void Move(Vector2 position) => pressed = position;
         public static void Release() => releasing = pressed.HasValue;
         public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
 
-        static Touch current;
-
+        /// <summary>A press is Began for one frame, then Moved or Stationary; a release shows as Ended for one frame.</summary>
         internal static void NextFrame()
         {
-            if (current.phase == TouchPhase.Ended) { pressed = null; releasing = false; previous = null; }
+            if (ended) { pressed = previous = null; releasing = ended = false; }
             if (!pressed.HasValue) { touchCount = 0; return; }
             Vector2 p = pressed.Value;
             current = new Touch
@@ -193,6 +194,7 @@ namespace UnityEngine
                 deltaPosition = previous.HasValue ? p - previous.Value : Vector2.zero,
                 phase = began ? TouchPhase.Began : releasing ? TouchPhase.Ended : previous.HasValue && previous.Value != p ? TouchPhase.Moved : TouchPhase.Stationary
             };
+            ended = current.phase == TouchPhase.Ended;
             began = false;
             previous = p;
             touchCount = 1;

@@ -230,8 +230,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps the state played on each layer, its parameters and layer weights. Clip lengths and animation
-    /// events (a method of the object's scripts called at a time of a state) are set up by the scene.
+    /// Keeps the state played on each layer, its parameters and layer weights. The scene sets up each
+    /// state's clip: its length, its animation events (a method of the object's scripts called at a time)
+    /// and the children it shows at a time.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -253,6 +254,8 @@ namespace UnityEngine
             public int layer;
             public List<float> eventTimes = new List<float>();
             public List<string> eventMethods = new List<string>();
+            public List<float> showTimes = new List<float>();
+            public List<string> showChildren = new List<string>();
         }
 
         AnimationClipInfo Clip(string state) => clips.Find(c => c.state == state);
@@ -294,6 +297,9 @@ namespace UnityEngine
                 float before = a.stateTime;
                 a.stateTime += deltaTime * a.speed;
                 if (clip == null) continue;
+                for (int i = 0; i < clip.showTimes.Count; i++)
+                    if (clip.showTimes[i] > before && clip.showTimes[i] <= a.stateTime)
+                        a.transform.Find(clip.showChildren[i])?.gameObject.SetActive(true);
                 for (int i = 0; i < clip.eventTimes.Count; i++)
                     if (clip.eventTimes[i] > before && clip.eventTimes[i] <= a.stateTime && a.isActiveAndEnabled)
                         Engine.SendMessage(a.gameObject, clip.eventMethods[i], null);

@@ -1,0 +1,4 @@
+public class SandboxScene
+{
+    public string WorldLine() => "";
+}

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>The game started as a player starts it, on a save folder of the test's own.</summary>
+public static class Play
+{
+    public static StringWriter Printed { get; private set; }
+
+    public static string Folder(string name) => Path.Combine(Path.GetTempPath(), "rooftop-runner-tests", name);
+
+    /// <summary>Removes the folder, so the next start finds no save.</summary>
+    public static void Clean(string name)
+    {
+        if (Directory.Exists(Folder(name))) Directory.Delete(Folder(name), true);
+    }
+
+    /// <summary>Writes a profile with the game's own save code before the game starts.</summary>
+    public static void Profile(string name, Action<PlayerData> edit)
+    {
+        Clean(name);
+        Application.persistentDataPath = Folder(name);
+        PlayerDataManager.LoadPlayerData();
+        edit(PlayerDataManager.playerData);
+        PlayerDataManager.SavePlayerData();
+    }
+
+    /// <summary>A profile that has done the tutorial, so runs are plain runs.</summary>
+    public static void Veteran(string name) => Profile(name, p => { p.isTutorialCompleted = true; p.totalEnemiesKill = 2; });
+
+    public static Session Start(string name, int seed = 1)
+    {
+        Printed = new StringWriter();
+        Console.SetOut(Printed);
+        return new Session(Folder(name), seed, output: Printed);
+    }
+}
