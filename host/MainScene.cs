@@ -493,6 +493,9 @@ public class MainScene
         string line = string.Format(c, "[World] runner at ({0:0.0}, {1:0.0}, {2:0.0}) facing {8:0}° speed {3:0.0} m/s{4} | distance {5} m | orbs {6} | district {7}",
             p.x, p.y, p.z, rb.velocity.magnitude, tpc.m_IsGrounded ? " grounded" : " in the air",
             Loop.IsMainMenu ? 0 : Loop.calculateMeters(), Loop.FragmentsCollectedDuringRun, DistrictManager.displayedCurrentDistrict(), Player.transform.eulerAngles.y);
+        RainEffect rain = Object.FindObjectOfType<RainEffect>();
+        if (rain) line += rain.heavyRain ? " | heavy rain" : " | rain";
+        if (weather.GetComponentsInChildren<ParticleSystem>().Any(ps => ps.name.StartsWith("Snow"))) line += " | snow";
         if (Loop.IsMainMenu || !Loop.gameCamera.isActiveAndEnabled) return line;
         foreach (Enemy e in Object.FindObjectsOfType<Enemy>().Where(e => !e.isDebris).OrderBy(e => (e.transform.position - p).magnitude))
         {

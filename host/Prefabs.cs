@@ -199,13 +199,16 @@ class Prefabs
         return go;
     }
 
-    /// <summary>Buildings: the wrapper, CScape boxes for the city (3 m floors) and for platforms (scaled to 0.6 m floors), rooftop props.</summary>
+    /// <summary>
+    /// Buildings: the wrapper, CScape boxes scaled to 0.6 m floors (1.68 floors a metre fill the height under
+    /// a platform), rooftop props.
+    /// </summary>
     void City()
     {
         PrefabCollection p = Collection;
         for (int i = 0; i < 2; i++)
         {
-            p.BuildingsList.Add(CScape("CityBuilding_" + i, 1f));
+            p.BuildingsList.Add(CScape("CityBuilding_" + i, 0.2f));
             p.BuildingsForPlatformsList.Add(CScape("PlatformBuilding_" + i, 0.2f));
         }
         GameObject wrapper = Asset("BuildingWrapper");

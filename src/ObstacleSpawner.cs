@@ -20,7 +20,7 @@ public class ObstacleSpawner : Spawner
             Vector3 spawnPos = transform.position;
             Object prefab;
             int randomPathIndex = allowedIndexes.PickRandom();
-            prefab = GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles[randomPathIndex];
+            prefab = (isOnBuilding ? GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles_On_Buildings : GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles)[randomPathIndex];
             GameObject ret = Instantiate(prefab, spawnPos, Quaternion.identity) as GameObject;
             ret.transform.parent = transform;
             // The part before ':' is the prefab name, which Obstacle passes to GameOver; the

@@ -43,7 +43,7 @@ public static class Isolated
         public Fresh(string dir) : base(isCollectible: true) => this.dir = dir;
 
         protected override Assembly Load(AssemblyName name) =>
-            name.Name is "UnityEngine" or "Assembly-CSharp" or "Host" or "Tests"
+            name.Name is "UnityEngine" or "Assembly-CSharp" or "Host" or "Tests" or "Newtonsoft.Json"
                 ? LoadFromAssemblyPath(Path.Combine(dir, name.Name + ".dll"))
                 : null;
     }
