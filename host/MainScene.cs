@@ -177,10 +177,11 @@ public class MainScene
         GameObject target = Obj("CameraTarget", Player.transform);
         target.transform.localRotation = Quaternion.Euler(0, -90, 0);
         GameObject holder = Obj("GameCameraHolder");
-        GameObject cam = Obj("GameCamera", target.transform, new Vector3(12, 2.5f, -3));
-        cam.transform.localRotation = Quaternion.Euler(8, -76, 0);
+        // A side view from 25 m off the track, with the runner on the left and some 25 m of level ahead.
+        GameObject cam = Obj("GameCamera", target.transform, new Vector3(25.6f, 4, -3.1f));
+        cam.transform.localRotation = Quaternion.Euler(6, -66, 0);
         cam.tag = "MainCamera";
-        gameCamera = cam.Add<Camera>();
+        gameCamera = cam.Add<Camera>(c => c.fieldOfView = 70);
         cam.Add<Rigidbody>(r => r.isKinematic = true);
         cam.Add<SphereCollider>(c => { c.isTrigger = true; c.radius = 1f; });
         Animator camAnimator = cam.Clips("Idle", ("Idle", 1f, 0), ("DistrictCamAnim", 3f, 0));

@@ -28,6 +28,27 @@ public static class Play
     /// <summary>A profile that has done the tutorial, so runs are plain runs.</summary>
     public static void Veteran(string name) => Profile(name, p => { p.isTutorialCompleted = true; p.totalEnemiesKill = 2; });
 
+    /// <summary>An enemy standing on the runner's platform, the given metres ahead, spawned the game's way.</summary>
+    public static Enemy EnemyAhead(float metres)
+    {
+        Transform runner = MainLoop.Instance.player.transform;
+        Platform platform = System.Array.Find(UnityEngine.Object.FindObjectsOfType<Platform>(), p =>
+        {
+            Bounds b = p.GetComponent<BoxCollider>().bounds;
+            return b.min.x <= runner.position.x && b.max.x > runner.position.x + metres && Mathf.Abs(b.max.y - runner.position.y) < 0.2f;
+        });
+        var spawner = UnityEngine.Object.Instantiate(Config.Instance.Prefabs.prefab_EnemySpawner, runner.position + new Vector3(metres, 0, 0),
+            Quaternion.identity, platform.transform).GetComponent<EnemySpawner>();
+        DistrictManager.enemySpawner(spawner);
+        spawner.percentOfCars = 0;
+        spawner.enemiesRunningPercent = 0;
+        spawner.spawn();
+        return spawner.GetComponentInChildren<Enemy>();
+    }
+
+    /// <summary>Where the object shows on the screen.</summary>
+    public static Vector3 OnScreen(Component c) => MainLoop.Instance.gameCamera.WorldToScreenPoint(c.transform.position + Vector3.up);
+
     public static Session Start(string name, int seed = 1)
     {
         Printed = new StringWriter();

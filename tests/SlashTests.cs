@@ -1,0 +1,43 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SlashTests
+{
+    [Fact]
+    public void ASwipeAcrossAnEnemySlicesItAndItsOrbsReachTheRun() => Isolated.Run(static () =>
+    {
+        Play.Veteran("slash");
+        Session game = Play.Start("slash");
+        game.Wait(4);
+        game.Execute("tap");
+        game.Wait(3);
+        Enemy enemy = Play.EnemyAhead(12);
+        string name = enemy.name;
+        int orbs = MainLoop.Instance.FragmentsCollectedDuringRun;
+        Vector3 at = Play.OnScreen(enemy);
+        game.Execute($"swipe {at.x} {at.y + 200} {at.x} {at.y - 200}");
+        game.Wait(1);
+        Assert.True(MainLoop.Instance.FragmentsCollectedDuringRun >= orbs + 14);
+        Assert.Equal(1, AnalyticsManager.Instance.enemyCount);
+        Assert.Contains("Haptic: HeavyImpact", Play.Printed.ToString());
+        game.Wait(8);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Enemy>(), e => e.name == name);
+        Assert.Empty(Engine.Errors);
+    });
+
+    [Fact]
+    public void ASwipeThatMissesLeavesTheEnemy() => Isolated.Run(static () =>
+    {
+        Play.Veteran("miss");
+        Session game = Play.Start("miss");
+        game.Wait(4);
+        game.Execute("tap");
+        game.Wait(3);
+        Enemy enemy = Play.EnemyAhead(12);
+        Vector3 at = Play.OnScreen(enemy);
+        game.Execute($"swipe {at.x} {at.y + 900} {at.x + 300} {at.y + 700}");
+        Assert.True(enemy);
+        Assert.False(enemy.isDebris);
+    });
+}
