@@ -46,6 +46,10 @@ public static class Play
         return spawner.GetComponentInChildren<Enemy>();
     }
 
+    /// <summary>A copy of the prefab placed ahead of and above the runner.</summary>
+    public static GameObject Put(GameObject prefab, float ahead, float up) =>
+        UnityEngine.Object.Instantiate(prefab, MainLoop.Instance.player.transform.position + new Vector3(ahead, up, 0), Quaternion.identity);
+
     /// <summary>Where the object shows on the screen.</summary>
     public static Vector3 OnScreen(Component c) => MainLoop.Instance.gameCamera.WorldToScreenPoint(c.transform.position + Vector3.up);
 
