@@ -425,8 +425,9 @@ public class MainScene
 
     void EndScreens(Transform game)
     {
-        UIPanel ends = Panel<UIPanel>("EndScreens", game, false);
-        Continue = Panel<ContinueUI>("Continue", ends.transform, false);
+        // The continue screen stays active when hidden, so its watch-ad part hears every ad load.
+        UIPanel ends = Panel<UIPanel>("EndScreens", game, false, false);
+        Continue = Panel<ContinueUI>("Continue", ends.transform, false, false);
         Continue.OnActivation.Wire(Continue, "OnPanelActivate");
         Continue.CurrentScore = Label("CurrentScore", Continue.transform);
         Continue.BestScore = Label("BestScore", Continue.transform);

@@ -259,6 +259,7 @@ public class AdsManager : GenericSingleton<AdsManager> {
 		GenericSingleton<AnalyticsManager>.Instance.isFirstImpressionOfSession = false;
 		GenericSingleton<AnalyticsManager>.Instance.isFirstReviveRewardAd = false;
 		GenericSingleton<AnalyticsManager>.Instance.isFirstX2RewardAd = false;
+		MoPubAndroid.ShowRewardedVideo(currentRewardId);
 	}
 
 

@@ -146,6 +146,12 @@ public class Bonus : Spawner
             {
                 Bonus.onPlayerVFX_Mag.Deactivate();
             }
+            // A revive grants invincibility even when no pickup of that type has made its effect yet.
+            if (Bonus.onPlayerVFX_Inv == null)
+            {
+                Bonus.addOnPlayerEffect(GenericSingleton<Config>.Instance.Prefabs.prefab_Bonus1_OnPlayerVFX);
+                Bonus.onPlayerVFX_Inv = Bonus.onPlayerVFX;
+            }
             Bonus.onPlayerVFX = Bonus.onPlayerVFX_Inv;
             Bonus.onPlayerVFX.Activate();
         }

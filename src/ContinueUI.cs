@@ -9,6 +9,7 @@ public class ContinueUI : UIPanel {
     public Text TimerText;
     public Image TimerImage;
     public RectTransform TimerCircle;
+    private Vector3 timerCircleScale;
 
     public void OnPanelActivate() {
         string currentScoreString;
@@ -43,7 +44,7 @@ public class ContinueUI : UIPanel {
         TimerImage.DOFillAmount(1f, duration);
         TimerText.SetText(5);
 
-        var timerCircleScale = TimerCircle.localScale;
+        timerCircleScale = TimerCircle.localScale;
         // Each of the five loops runs the callback first and then waits 1 s. The text goes 4, 3,
         // 2, 1, 0, so OnTimerTick fires four times and OnTimerOver fires at about 4 s. OnComplete
         // runs only after the last interval, at about 5 s.
@@ -123,8 +124,8 @@ public class ContinueUI : UIPanel {
         DOTween.Kill("WatchAdsCounter");
         CanvasGroup timerCg = TimerCircle.GetComponent<CanvasGroup>();
         timerCg.interactable = false;
-        // The timeout restores the circle's scale, but skipping leaves it at zero.
-        TimerCircle.DOScale(Vector3.zero, 0f);
+        // As on the timeout, the circle gets its scale back for the next countdown.
+        TimerCircle.DOScale(timerCircleScale, 0f);
         TimerImage.DOFillAmount(0f, 0f);
         TimerCircle.DOKill();
         GenericSingleton<AnalyticsManager>.Instance.TrackRunOver();

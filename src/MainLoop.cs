@@ -680,6 +680,7 @@ public class MainLoop : GenericSingleton<MainLoop>
         meters_horizontalSum = 0;
         tries = 0;
         FragmentsCollectedDuringRun = 0;
+        hasUsedContinue = false;
         mPlayerWasGroundedLastFrame = true;
         mPlayerWasGroundedLastFrame_CoolDown = 0;
         isHighScore = false;

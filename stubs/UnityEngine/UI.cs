@@ -34,14 +34,14 @@ namespace UnityEngine
         public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
 
-        /// <summary>Whether an object shows: active, and no canvas group above it faded out.</summary>
+        /// <summary>Whether an object shows: active, not scaled to nothing, and no canvas group above it faded out.</summary>
         public static bool Visible(GameObject go)
         {
             if (!go.activeInHierarchy) return false;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 var g = t.GetComponent<CanvasGroup>();
-                if (g && g.alpha <= 0.01f) return false;
+                if ((g && g.alpha <= 0.01f) || t.localScale.x * t.localScale.y == 0) return false;
             }
             return true;
         }
