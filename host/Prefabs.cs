@@ -150,7 +150,7 @@ class Prefabs
         enemy.Add<Rigidbody>(r => r.useGravity = gravity);
         enemy.Add<ConstantForce>();
         enemy.Clips("Idle", ("Idle", 1f, 0), ("MoveAnimation", 0.8f, 0), ("MoveAnimationForTutorial", 0.8f, 0));
-        enemy.Add<Enemy>(e => e.heigthFromFloor = gravity ? 0 : 1.5f);
+        enemy.Add<Enemy>(e => e.heigthFromFloor = gravity ? 0 : 3f);
         Obj("Core", enemy.transform, new Vector3(0, 0.9f, 0)).Look(new Vector3(0.4f, 0.4f, 0.4f), Vector3.zero, "EnemyCore");
         return enemy;
     }

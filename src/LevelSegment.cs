@@ -868,10 +868,10 @@ public class LevelSegment : MonoBehaviour
 	    
 	    var isTutorialPlatform = isSecondTutorialPlatform || plt.isThirdTutorialPlatform;
 
-	    // The tutorial enemy goes at step min(45, len) on the second tutorial platform and at step
-	    // 10 on the third. Elsewhere it is -1, which no step matches. Nothing else random is
-	    // placed until 80 steps after it.
-	    int sSlashTutorialEnemy = isSecondTutorialPlatform ? Mathf.Min(45, len) : plt.isThirdTutorialPlatform ? 10: -1;
+	    // The tutorial enemy goes at step 45 on the second tutorial platform, or at its last step when
+	    // it is shorter, and at step 10 on the third. Elsewhere it is -1, which no step matches.
+	    // Nothing else random is placed until 80 steps after it.
+	    int sSlashTutorialEnemy = isSecondTutorialPlatform ? Mathf.Min(45, len - 1) : plt.isThirdTutorialPlatform ? 10: -1;
 	    int sSlashTutorialEnemyCoolDown = isTutorialPlatform ? sSlashTutorialEnemy + 80 : -1;
 	    bool bonusAdded = false;
 
