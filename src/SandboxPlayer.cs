@@ -12,7 +12,7 @@ public class SandboxPlayer : MonoBehaviour
     public float horizontalSpeed = 5.0F;
 
     /// <summary>
-    /// slashstate is 1-based: it picks state "SlashAnimation_N" and swoosh orientation N-1. The
+    /// slashstate is 1-based: it picks state "SlashAnimation_N" and swoosh orientation N. The
     /// swoosh is skipped when fewer than N orientations exist.
     /// </summary>
     public void OnSlash(int slashstate)
@@ -23,7 +23,7 @@ public class SandboxPlayer : MonoBehaviour
 
         //swoosheffect:
         if(Swooshvfx.Orientations.transform.childCount >= slashstate)
-            Swooshvfx.DoSwoosh(slashstate - 1);
+            Swooshvfx.DoSwoosh(slashstate);
 
         ActivateSlashWave();
 
