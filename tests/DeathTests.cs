@@ -14,11 +14,7 @@ public class DeathTests
     [Fact]
     public void ARevivePutsTheRunnerBackOnceARunAndANewRunMayReviveAgain() => Isolated.Run(static () =>
     {
-        Play.Veteran("revive");
-        Session game = Play.Start("revive");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(4);
+        Session game = Play.Running("revive", 4);
         DieOnAnEnemy(game);
         Assert.Contains("[Continue]", game.Screen());
         game.Execute("click Revive");
@@ -45,11 +41,7 @@ public class DeathTests
     [Fact]
     public void SkippingGoesToGameOverWhereTheAdDoublesTheRunsOrbs() => Isolated.Run(static () =>
     {
-        Play.Veteran("double");
-        Session game = Play.Start("double");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(4);
+        Session game = Play.Running("double", 4);
         DieOnAnEnemy(game);
         game.Execute("click Skip");
         game.Wait(3);

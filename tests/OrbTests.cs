@@ -6,11 +6,7 @@ public class OrbTests
     [Fact]
     public void RunningThroughAnOrbCountsItOnTheOrbsMeter() => Isolated.Run(static () =>
     {
-        Play.Veteran("orb");
-        Session game = Play.Start("orb");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(3);
+        Session game = Play.Running("orb", 3);
         Fragment orb = Play.Put(Config.Instance.Prefabs.prefab_Currency, 5, 1).GetComponent<Fragment>();
         int before = MainLoop.Instance.FragmentsCollectedDuringRun;
         game.Wait(1);
@@ -23,11 +19,7 @@ public class OrbTests
     [Fact]
     public void AMagnetBonusPullsInAnOrbOutOfReach() => Isolated.Run(static () =>
     {
-        Play.Veteran("magnet");
-        Session game = Play.Start("magnet");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(3);
+        Session game = Play.Running("magnet", 3);
         Fragment high = Play.Put(Config.Instance.Prefabs.prefab_Currency, 12, 6).GetComponent<Fragment>();
         Fragment higher = Play.Put(Config.Instance.Prefabs.prefab_Currency, 12, 6).GetComponent<Fragment>();
         game.Wait(1.5f);
@@ -42,11 +34,7 @@ public class OrbTests
     [Fact]
     public void InvincibilityEndsAfterItsDuration() => Isolated.Run(static () =>
     {
-        Play.Veteran("invincible");
-        Session game = Play.Start("invincible");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(3);
+        Session game = Play.Running("invincible", 3);
         Play.Put(Config.Instance.Prefabs.prefab_Bonus1, 3, 1);
         game.Wait(1);
         Assert.True(GameLoader.CurrentGameConfig.GodMode);

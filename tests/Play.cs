@@ -28,6 +28,17 @@ public static class Play
     /// <summary>A profile that has done the tutorial, so runs are plain runs.</summary>
     public static void Veteran(string name) => Profile(name, p => { p.isTutorialCompleted = true; p.totalEnemiesKill = 2; });
 
+    /// <summary>A run of a profile that has done the tutorial, begun with a tap on the main menu and played for the seconds.</summary>
+    public static Session Running(string name, float seconds)
+    {
+        Veteran(name);
+        Session game = Start(name);
+        game.Wait(4);
+        game.Execute("tap");
+        game.Wait(seconds);
+        return game;
+    }
+
     /// <summary>An enemy standing on the runner's platform, the given metres ahead, spawned the game's way.</summary>
     public static Enemy EnemyAhead(float metres)
     {

@@ -9,11 +9,7 @@ public class RunTests
     [Fact]
     public void ATapStartsARunThatCountsTheDistanceAndBuildsTheLevelAhead() => Isolated.Run(static () =>
     {
-        Play.Veteran("run");
-        Session game = Play.Start("run");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(2);
+        Session game = Play.Running("run", 2);
         Assert.DoesNotContain("Meters", game.Screen());
         game.Wait(3);
         int meters = int.Parse(Regex.Match(game.Screen(), "Meters \"(\\d+)\"").Groups[1].Value);
@@ -26,11 +22,7 @@ public class RunTests
     [Fact]
     public void OnlyATapOnTheLeftHalfJumps() => Isolated.Run(static () =>
     {
-        Play.Veteran("jump");
-        Session game = Play.Start("jump");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(5);
+        Session game = Play.Running("jump", 5);
         var runner = Object.FindObjectOfType<ThirdPersonCharacter>();
         game.Execute("press 800 960");
         game.Wait(0.2f);

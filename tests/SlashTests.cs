@@ -7,11 +7,7 @@ public class SlashTests
     [Fact]
     public void ASwipeAcrossAnEnemySlicesItAndItsOrbsReachTheRun() => Isolated.Run(static () =>
     {
-        Play.Veteran("slash");
-        Session game = Play.Start("slash");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(3);
+        Session game = Play.Running("slash", 3);
         Enemy enemy = Play.EnemyAhead(12);
         string name = enemy.name;
         int orbs = MainLoop.Instance.FragmentsCollectedDuringRun;
@@ -29,11 +25,7 @@ public class SlashTests
     [Fact]
     public void ASwipeThatMissesLeavesTheEnemy() => Isolated.Run(static () =>
     {
-        Play.Veteran("miss");
-        Session game = Play.Start("miss");
-        game.Wait(4);
-        game.Execute("tap");
-        game.Wait(3);
+        Session game = Play.Running("miss", 3);
         Enemy enemy = Play.EnemyAhead(12);
         Vector3 at = Play.OnScreen(enemy);
         game.Execute($"swipe {at.x} {at.y + 900} {at.x + 300} {at.y + 700}");
