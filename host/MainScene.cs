@@ -177,11 +177,10 @@ public class MainScene
         GameObject target = Obj("CameraTarget", Player.transform);
         target.transform.localRotation = Quaternion.Euler(0, -90, 0);
         GameObject holder = Obj("GameCameraHolder");
-        // A side view from 25 m off the track, with the runner on the left and some 25 m of level ahead.
-        GameObject cam = Obj("GameCamera", target.transform, new Vector3(25.6f, 4, -3.1f));
-        cam.transform.localRotation = Quaternion.Euler(6, -66, 0);
+        GameObject cam = Obj("GameCamera", target.transform, new Vector3(12, 2.5f, -3));
+        cam.transform.localRotation = Quaternion.Euler(8, -76, 0);
         cam.tag = "MainCamera";
-        gameCamera = cam.Add<Camera>(c => c.fieldOfView = 70);
+        gameCamera = cam.Add<Camera>();
         cam.Add<Rigidbody>(r => r.isKinematic = true);
         cam.Add<SphereCollider>(c => { c.isTrigger = true; c.radius = 1f; });
         Animator camAnimator = cam.Clips("Idle", ("Idle", 1f, 0), ("DistrictCamAnim", 3f, 0));
@@ -216,7 +215,7 @@ public class MainScene
 
     void Canvas()
     {
-        GameObject canvas = UI("UICanvas", null, new Vector2(1080, 1920));
+        GameObject canvas = UI("UICanvas", null, new Vector2(1920, 1080));
         canvas.Add<Canvas>();
         Loop.UICanvas = canvas;
         Transform root = canvas.transform;
@@ -244,7 +243,7 @@ public class MainScene
     void MainMenu(Transform menu)
     {
         MainMenuUI main = Panel<MainMenuUI>("MainMenu", menu, true);
-        ((RectTransform)main.transform).sizeDelta = new Vector2(650, 1920);
+        ((RectTransform)main.transform).sizeDelta = new Vector2(650, 1080);
         main.OnActivation.Wire(main, "OnPanelActivate");
         Label("Title", main.transform, "MAIN MENU");
         main.TapPanel = Panel<UIPanel>("TapPanel", main.transform, false);

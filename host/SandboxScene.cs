@@ -34,7 +34,7 @@ public class SandboxScene
             p.WaveEffect = wave;
         });
 
-        Transform canvas = UI("Sandbox", null, new Vector2(1080, 1920)).Add<Canvas>().transform;
+        Transform canvas = UI("Sandbox", null, new Vector2(1920, 1080)).Add<Canvas>().transform;
         for (int i = 1; i <= 7; i++) Button("Slash" + i, canvas, player, "OnSlash", i);
         Button("Run", canvas, player, "OnPlayAnim", "Run");
         Button("Crouch", canvas, player, "OnPlayAnimBool", "Crouch");

@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public class Session
 {
     public const float FrameRate = 30f;
-    public static readonly Vector2 DefaultPress = new Vector2(270, 960);
+    public static readonly Vector2 DefaultPress = new Vector2(480, 540);
 
     public readonly MainScene Main;
     public readonly SandboxScene Sandbox;
@@ -134,7 +134,7 @@ public class Session
             output.WriteLine("Nothing to click named " + name + " on the screen.");
             return;
         }
-        var data = new PointerEventData { position = new Vector2(540, 960) };
+        var data = new PointerEventData { position = new Vector2(960, 540) };
         ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
         ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
         ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick((PointerEventData)d));
@@ -149,7 +149,7 @@ public class Session
             output.WriteLine("Nothing to drag named " + name + " on the screen.");
             return;
         }
-        var start = new Vector2(800, 960);
+        var start = new Vector2(1440, 540);
         var data = new PointerEventData { position = start };
         Input.Press(start);
         Frames(1);

@@ -24,7 +24,7 @@ public class RunTests
     {
         Session game = Play.Running("jump", 5);
         var runner = Object.FindObjectOfType<ThirdPersonCharacter>();
-        game.Execute("press 800 960");
+        game.Execute("press 1440 540");
         game.Wait(0.2f);
         Assert.True(runner.m_IsGrounded);
         game.Execute("release");

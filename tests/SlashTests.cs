@@ -28,7 +28,7 @@ public class SlashTests
         Session game = Play.Running("miss", 3);
         Enemy enemy = Play.EnemyAhead(12);
         Vector3 at = Play.OnScreen(enemy);
-        game.Execute($"swipe {at.x} {at.y + 900} {at.x + 300} {at.y + 700}");
+        game.Execute($"swipe {at.x} {at.y + 350} {at.x + 300} {at.y + 250}");
         Assert.True(enemy);
         Assert.False(enemy.isDebris);
     });

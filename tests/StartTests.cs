@@ -10,7 +10,7 @@ public class StartTests
         var config = ScriptableObject.CreateInstance<GameConfig>();
         config.resolutionDownScaling = GameConfig.DownScalingType.ByOneAndAHalf;
         config.Initialize();
-        Assert.Equal((720, 1280), (Screen.width, Screen.height));
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
         Assert.False(Debug.unityLogger.logEnabled);
     });
 
@@ -26,6 +26,17 @@ public class StartTests
         Assert.DoesNotContain("Score", screen);
         Assert.Equal(2, GameLoader.CurrentConfigIndex);
         Assert.Empty(Engine.Errors);
+    });
+
+    [Fact]
+    public void TheMenuTapJumpsTheRunnerOffTheMenuPlatform() => Isolated.Run(static () =>
+    {
+        Play.Clean("menu-jump");
+        Session game = Play.Start("menu-jump");
+        game.Wait(5);
+        float top = MainLoop.Instance.player.transform.position.y;
+        game.Execute("tap");
+        Assert.True(MainLoop.Instance.player.transform.position.y > top);
     });
 
     [Fact]

@@ -30,7 +30,7 @@ public class TutorialTests
     });
 
     [Fact]
-    public void ADeathPutsTheRunnerBackWithoutAGameOverAndFinishingSavesTheTutorial() => Isolated.Run(static () =>
+    public void SlashingTheDistantEnemyLeadsToTheLongJumpAndADeathThereRestartsTheTutorialWithoutAGameOver() => Isolated.Run(static () =>
     {
         Play.Clean("tutorial");
         Session game = Play.Start("tutorial");
@@ -44,7 +44,11 @@ public class TutorialTests
         Enemy enemy = Object.FindObjectsOfType<Enemy>().First(e => e.isTutorialEnemy && e.TutorialType == SlashTutorialType.Slash);
         Vector3 at = Play.OnScreen(enemy);
         game.Execute($"swipe {at.x} {at.y + 200} {at.x} {at.y - 200}");
+        Hint(game, "SLASH DISTANT ENEMIES!");
+        at = Play.OnScreen(Object.FindObjectsOfType<Enemy>().First(e => e.isTutorialEnemy && e.TutorialType == SlashTutorialType.LongDistance));
+        game.Execute($"swipe {at.x} {at.y + 200} {at.x} {at.y - 200}");
         Hint(game, "HOLD FOR LONG JUMP!");
+        Assert.DoesNotContain("Tutorial_jump_death", Play.Printed.ToString());
         game.Execute("tap");
         game.Wait(2);
         string screen = game.Screen();

@@ -28,7 +28,12 @@ namespace UnityStandardAssets.CrossPlatformInput
             buttons[name] = (true, b.down || !b.held);
         }
 
-        public static void SetButtonUp(string name) => buttons[name] = (false, false);
+        /// <summary>Ends the hold; a press not yet read still counts once.</summary>
+        public static void SetButtonUp(string name)
+        {
+            buttons.TryGetValue(name, out var b);
+            buttons[name] = (false, b.down);
+        }
 
         public static bool GetButton(string name) => buttons.TryGetValue(name, out var b) && b.held;
 

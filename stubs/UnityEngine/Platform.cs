@@ -56,8 +56,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1080;
-        public static int height { get; private set; } = 1920;
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
         public static float dpi => 420f;
 
         public static void SetResolution(int w, int h, bool fullscreen)
