@@ -75,6 +75,7 @@ public class ContinueUI : UIPanel {
                 TimerCircle.DOScale(timerCircleScale, 0f);
                 TimerImage.DOFillAmount(0f, 0f);
                 TimerCircle.DOKill();
+                GenericSingleton<AnalyticsManager>.Instance.TrackRunOver();
 
                 // The interstitial is shown only when it is ready, not being requested, and the
                 // player is not premium. Then game over comes from OnInterstitialVideoOver;

@@ -54,12 +54,12 @@ public class Fragment : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts the orb for the run and raises OnOrbCollect. With withReturn the orb goes back to the pool;
-    /// otherwise it is only hidden.
+    /// Counts the orb for the run and raises OnOrbCollect, only while the runner is running. With
+    /// withReturn the orb goes back to the pool; otherwise it is only hidden.
     /// </summary>
     public virtual void isHitNow(bool withReturn = true)
     {
-        if (hasBeenHit)
+        if (hasBeenHit || !GenericSingleton<MainLoop>.Instance.IsPlayerRunning)
             return;
 
         hasBeenHit = true;

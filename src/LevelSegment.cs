@@ -1041,11 +1041,11 @@ public class LevelSegment : MonoBehaviour
 
 			    var obsSpawner = go.GetComponent<ObstacleSpawner>();
 			    if ((bool) obsSpawner) {
+				    obsSpawner.setIsOnBuilding(plt.isBuilding);
 				    DistrictManager.obstacleSpawner(obsSpawner);
 				    if (plt.isVertical) {
 					    obsSpawner.spawnRotationY = direction * 90;
 				    }
-				    obsSpawner.setIsOnBuilding(plt.isBuilding);
 			    }
 			    
 			    // --------------- BONUS

@@ -58,4 +58,27 @@ public class DeathTests
         DieOnAnEnemy(game);
         Assert.Contains("Countdown", game.Screen());
     });
+
+    [Fact]
+    public void ACountdownLeftToRunOutCountsTheRun() => Isolated.Run(static () =>
+    {
+        Session game = Play.Running("countdown", 4);
+        DieOnAnEnemy(game);
+        game.Wait(7);
+        Assert.Contains("[GameOver]", game.Screen());
+        Assert.Contains("Firebase: Run_over", Play.Printed.ToString());
+        Assert.Equal(1, PlayerDataManager.playerData.runNumber);
+    });
+
+    [Fact]
+    public void AnOrbReachingTheRunnerAfterDeathLeavesTheRunsOrbsAsBanked() => Isolated.Run(static () =>
+    {
+        Session game = Play.Running("late-orb", 4);
+        DieOnAnEnemy(game);
+        int orbs = MainLoop.Instance.FragmentsCollectedDuringRun;
+        Play.Put(Config.Instance.Prefabs.prefab_Currency, 3, 1).GetComponent<Fragment>().playAttractToPlayerAnim();
+        game.Wait(1);
+        Assert.Equal(orbs, MainLoop.Instance.FragmentsCollectedDuringRun);
+        Assert.Equal(500 + orbs, PlayerDataManager.playerData.TotalFragments);
+    });
 }

@@ -36,13 +36,22 @@ public class RunTests
     [Fact]
     public void AnObstacleSpawnerOnABuildingSpawnsFromTheOnBuildingList() => Isolated.Run(static () =>
     {
-        Play.Veteran("obstacle");
-        Session game = Play.Start("obstacle");
-        game.Wait(1);
-        var spawner = Object.Instantiate(Config.Instance.Prefabs.prefab_ObstacleSpawner).GetComponent<ObstacleSpawner>();
-        spawner.setIsOnBuilding(true);
-        DistrictManager.obstacleSpawner(spawner);
-        spawner.spawn();
-        Assert.StartsWith("RoofObstacle_", spawner.transform.GetChild(0).name);
+        Session game = Play.Running("obstacle", 1);
+        Config.Instance.Prefabs.prefab_Obstacles_On_Buildings.RemoveRange(1, 2);
+        DistrictManager.needNewIndexesForNextSpawner();
+        Platform platform = Object.Instantiate(Config.Instance.Prefabs.prefab_Platform).GetComponent<Platform>();
+        platform.isBuilding = true;
+        platform.ramp2Dist = 200;
+        LevelSegment segment = Object.FindObjectOfType<LevelSegment>();
+        segment.obstaclesDensity = 1;
+        var steps = segment.populatePlatform(platform, new Vector3(1000, 0, 0), new Vector3(200, 10, 10), 2, false, 0, true);
+        while (steps.MoveNext()) { }
+        ObstacleSpawner[] spawners = platform.GetComponentsInChildren<ObstacleSpawner>();
+        Assert.NotEmpty(spawners);
+        foreach (ObstacleSpawner spawner in spawners)
+        {
+            spawner.spawn();
+            Assert.StartsWith("RoofObstacle_0", spawner.transform.GetChild(0).name);
+        }
     });
 }
