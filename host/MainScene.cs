@@ -329,7 +329,7 @@ public class MainScene
 
         Button("Previous", shop.transform, (shop, "PreviousPanel", null));
         Button("Next", shop.transform, (shop, "NextPanel", null));
-        Button("Back", shop.transform, (shop, "DeactivatePanel", null), (main, "ActivatePanel", null));
+        Button("Back", shop.transform, (shop, "OnClickOk", null), (shop, "DeactivatePanel", null), (main, "ActivatePanel", null));
     }
 
     static Transform Perks(string name, Transform parent, params string[] perks)

@@ -127,7 +127,7 @@ class Prefabs
         p.prefabs_fragPatterns.Add(Pattern("LineOfOrbs", "oooooooo\n"));
         p.prefabs_fragPatterns.Add(Pattern("ArchOfOrbs", "--oooo--\n-o----o-\no------o\n"));
         p.prefabs_fragPatterns.Add(Pattern("BlockOfOrbs", "oooo\noooo\n", repetition: 2));
-        p.prefabs_fragLandmarks.Add(Pattern("MegaOrb", "--X--\n-ooo-\nooooo\n"));
+        p.prefabs_fragLandmarks.Add(Pattern("MegaOrb", "-ooooooooo\n-ooooooooo\nXooooooooo\n"));
 
         GameObject lane = Asset("CarLane");
         lane.Add<CarLane>(l => l.prefab_Cars = new[] { Car("Car_0"), Car("Car_1") });

@@ -59,4 +59,17 @@ public class RunOverTests
         PlayARun(game);
         Assert.DoesNotContain("[Popup]", game.Screen());
     });
+
+    [Fact]
+    public void ADistanceAchievementStaysBelowItsGoalUntilTheTotalDistanceReachesIt() => Isolated.Run(static () =>
+    {
+        Play.Profile("marathon", p => { p.isTutorialCompleted = true; p.totalEnemiesKill = 2; p.totalDistance = 600; });
+        Session game = Play.Start("marathon");
+        PlayARun(game);
+        game.Execute("click Play");
+        game.Wait(2);
+        PlayARun(game);
+        Assert.InRange(PlayerDataManager.playerData.totalDistance, 601, 999);
+        Assert.DoesNotContain("achievement Distance1 unlocked", Play.Printed.ToString());
+    });
 }

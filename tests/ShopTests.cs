@@ -38,11 +38,12 @@ public class ShopTests
     }
 
     [Fact]
-    public void AnItemTheOrbsDoNotCoverStaysLocked() => Isolated.Run(static () =>
+    public void AnItemTheOrbsDoNotCoverStaysLockedAndBackDropsItsPreview() => Isolated.Run(static () =>
     {
         Play.Clean("locked");
         Session game = Play.Start("locked");
         game.Wait(5);
+        Mesh owned = MainLoop.Instance.PlayerMesh.sharedMesh;
         game.Execute("click Shop");
         game.Wait(1);
         game.Execute("click P1_L2");
@@ -53,5 +54,11 @@ public class ShopTests
         Assert.DoesNotContain("P1_L2", PlayerDataManager.playerData.Skins.OwnedSets);
         game.Wait(1);
         Assert.DoesNotContain("NOT ENOUGH ORBS", game.Screen());
+        game.Execute("click Back");
+        game.Execute("tap");
+        game.Wait(2);
+        Assert.Equal(3, MainLoop.Instance.player.MaxNbOfJumps);
+        Assert.Equal(1, FragmentMagnet.MagnetForceFactor);
+        Assert.Equal(owned, MainLoop.Instance.PlayerMesh.sharedMesh);
     });
 }

@@ -49,11 +49,12 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
     public void ShowLeaderBoardsUI() =>
         Console.WriteLine("Game services: leaderboards " + (scores.Count == 0 ? "(no scores)" : string.Join(", ", scores.Select(s => s.Key + " " + s.Value))));
 
+    /// <summary>Each report is the progress so far: the highest is kept, and 100 unlocks.</summary>
     public void IncrementAchievement(string id, float percentages)
     {
         progress.TryGetValue(id, out float before);
         if (before >= 100f) return;
-        float now = Math.Min(100f, before + percentages);
+        float now = Math.Min(100f, Math.Max(before, percentages));
         progress[id] = now;
         Console.WriteLine(now >= 100f ? "Game services: achievement " + id + " unlocked" : "Game services: achievement " + id + " at " + now.ToString("0.#") + "%");
     }
