@@ -35,23 +35,45 @@ class Prefabs
         return piece;
     }
 
+    /// <summary>
+    /// A ramp piece: its top slopes down along x from the height at its near end to 0 at its far end,
+    /// and its mesh collider is that slope, so the track box of the platform leaves it out.
+    /// </summary>
+    static GameObject Ramp(string name, float length, float depth, float height, int set)
+    {
+        GameObject ramp = Asset(name);
+        float x = length / 2, z = depth / 2;
+        var mesh = new Mesh
+        {
+            name = name,
+            vertices = new[] { new Vector3(-x, -1, -z), new Vector3(x, -1, -z), new Vector3(-x, height, -z), new Vector3(x, 0, -z),
+                new Vector3(-x, -1, z), new Vector3(x, -1, z), new Vector3(-x, height, z), new Vector3(x, 0, z) },
+            triangles = new[] { 2, 6, 7, 2, 7, 3 },
+        };
+        ramp.Add<MeshFilter>(f => f.sharedMesh = mesh);
+        ramp.Add<MeshRenderer>(r => r.sharedMaterial = Mat("Platform_" + set));
+        ramp.Add<MeshCollider>(c => c.sharedMesh = mesh);
+        ramp.layer = Level;
+        return ramp;
+    }
+
     void Level_()
     {
         PrefabCollection p = Collection;
+        GameObject platform = Asset("Platform");
+        Platform track = platform.Add<Platform>();
+        platform.Add<BoxCollider>(c => { c.enabled = false; c.size = Vector3.zero; });
+        platform.layer = Level;
+        p.prefab_Platform = platform;
+
         for (int set = 1; set <= PlatformSets; set++)
         {
             p.prefab_Middles.Add(Piece("Middle_" + set, 10, 6, set));
             p.prefab_Sides.Add(Piece("Side_" + set, 8, 6, set));
-            p.prefab_Ramps.Add(Piece("Ramp_" + set, 8, 6, set));
+            p.prefab_Ramps.Add(Ramp("Ramp_" + set, 8, 6, track.ramps_height, set));
             p.prefab_FlatRamps.Add(Piece("FlatRamp_" + set, 10, 6, set));
             p.prefab_Turns.Add(Piece("Turn_" + set, 6, 6, set));
         }
-
-        GameObject platform = Asset("Platform");
-        platform.Add<Platform>();
-        platform.Add<BoxCollider>(c => { c.enabled = false; c.size = Vector3.zero; });
-        platform.layer = Level;
-        p.prefab_Platform = platform;
 
         LevelSegment = Asset("LevelSegment");
         LevelSegment.Add<LevelSegment>();

@@ -153,10 +153,34 @@ namespace UnityEngine
         internal override Bounds LocalBounds => new Bounds(center, new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2));
     }
 
+    /// <summary>A box, or with a mesh that has triangles, a surface such as a slope that bodies stand on.</summary>
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
         internal override Bounds LocalBounds => sharedMesh ? sharedMesh.bounds : new Bounds();
+        internal bool Surface => sharedMesh && sharedMesh.triangles.Length > 0;
+
+        /// <summary>The highest point of the mesh's triangles straight above or below p, if any lies there.</summary>
+        internal float? Top(Vector3 p)
+        {
+            Vector3[] v = sharedMesh.vertices;
+            int[] t = sharedMesh.triangles;
+            Matrix4x4 m = transform.localToWorldMatrix;
+            for (int i = 0; i < v.Length; i++) v[i] = m.MultiplyPoint3x4(v[i]);
+            float? top = null;
+            for (int i = 0; i + 2 < t.Length; i += 3)
+            {
+                Vector3 a = v[t[i]], b = v[t[i + 1]], c = v[t[i + 2]];
+                float det = (b.z - c.z) * (a.x - c.x) + (c.x - b.x) * (a.z - c.z);
+                if (Math.Abs(det) < 1e-6f) continue;
+                float u = ((b.z - c.z) * (p.x - c.x) + (c.x - b.x) * (p.z - c.z)) / det;
+                float w = ((c.z - a.z) * (p.x - c.x) + (a.x - c.x) * (p.z - c.z)) / det;
+                if (u < -1e-4f || w < -1e-4f || u + w > 1 + 1e-4f) continue;
+                float y = u * a.y + w * b.y + (1 - u - w) * c.y;
+                if (top == null || y > top) top = y;
+            }
+            return top;
+        }
     }
 
     public struct ContactPoint
@@ -217,6 +241,13 @@ namespace UnityEngine
             {
                 if (!c.Active || (c.isTrigger && query == QueryTriggerInteraction.Ignore) || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 Bounds b = c.bounds;
+                if (c is MeshCollider surface && surface.Surface)
+                {
+                    // A surface is taken as the box under it at the ray's start.
+                    float? top = surface.Top(origin);
+                    if (top == null) continue;
+                    b.SetMinMax(b.min, new Vector3(b.max.x, top.Value, b.max.z));
+                }
                 if (b.Contains(origin)) continue;
                 if (RayBox(origin, dir, b, out float d, out Vector3 normal) && d <= best)
                 {
@@ -359,13 +390,17 @@ namespace UnityEngine
                 reach.Encapsulate(box.center + v * dt);
                 reach.extents += Vector3.one * (v.magnitude * dt + 1f);
                 var solids = new List<Collider>();
+                var surfaces = new List<MeshCollider>();
                 foreach (Collider other in index.Near(reach))
                 {
                     if (other.isTrigger || (owned.TryGetValue(other, out Rigidbody ob) && ob == body) || !other.bounds.Intersects(reach)) continue;
                     bool ignore = false;
                     foreach (Collider c in mine) if (ignored.Contains(Key(c, other))) ignore = true;
-                    if (!ignore) solids.Add(other);
+                    if (ignore) continue;
+                    if (other is MeshCollider surface && surface.Surface) surfaces.Add(surface);
+                    else solids.Add(other);
                 }
+                Bounds start = box;
                 foreach (int axis in new[] { 1, 0, 2 })
                 {
                     float d = v[axis] * dt;
@@ -388,11 +423,45 @@ namespace UnityEngine
                     }
                     box.center += AxisVector(axis, d);
                     delta += AxisVector(axis, d);
+                    if (axis == 1) Stand();
+                }
+                Stand();
+
+                // A body that is not rising keeps its feet on a surface it comes down on or runs along,
+                // when the surface is within the step's reach and was not above its feet before.
+                void Stand()
+                {
+                    float step = new Vector2(delta.x, delta.z).magnitude + Math.Abs(delta.y) + Skin;
+                    foreach (MeshCollider surface in surfaces)
+                    {
+                        float? top = Under(surface, box), before = Under(surface, start);
+                        if (v.y > 0 || top == null || box.min.y - top > step || start.min.y < (before ?? top) - step) continue;
+                        float d = top.Value - box.min.y;
+                        v.y = 0;
+                        touching[Key(mine[0], surface)] = (mine[0], surface);
+                        box.center += AxisVector(1, d);
+                        delta += AxisVector(1, d);
+                    }
                 }
             }
             else delta = v * dt;
             body.velocity = v;
             if (delta.sqrMagnitude > 0) body.transform.position += delta;
+        }
+
+        /// <summary>The highest point of the surface under the box, or null where the box is not over it.</summary>
+        static float? Under(MeshCollider surface, Bounds box)
+        {
+            Bounds s = surface.bounds;
+            if (box.min.x > s.max.x || box.max.x < s.min.x || box.min.z > s.max.z || box.max.z < s.min.z) return null;
+            float? top = null;
+            foreach (float x in new[] { box.min.x, box.max.x })
+                foreach (float z in new[] { box.min.z, box.max.z })
+                {
+                    float? y = surface.Top(new Vector3(Mathf.Clamp(x, s.min.x, s.max.x), 0, Mathf.Clamp(z, s.min.z, s.max.z)));
+                    if (top == null || y > top) top = y;
+                }
+            return top;
         }
 
         static Vector3 AxisVector(int axis, float d) { Vector3 r = Vector3.zero; r[axis] = d; return r; }
