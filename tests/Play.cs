@@ -29,10 +29,10 @@ public static class Play
     public static void Veteran(string name) => Profile(name, p => { p.isTutorialCompleted = true; p.totalEnemiesKill = 2; });
 
     /// <summary>A run of a profile that has done the tutorial, begun with a tap on the main menu and played for the seconds.</summary>
-    public static Session Running(string name, float seconds)
+    public static Session Running(string name, float seconds, int seed = 1)
     {
         Veteran(name);
-        Session game = Start(name);
+        Session game = Start(name, seed);
         game.Wait(4);
         game.Execute("tap");
         game.Wait(seconds);

@@ -59,11 +59,7 @@ public class RunTests
     public void ARunWithNoInputRunsUpTheRampToAHigherLevel() => Isolated.Run(static () =>
     {
         // On this seed the level at x 466 starts 2.5 m higher, with a start ramp.
-        Play.Veteran("ramp");
-        Session game = Play.Start("ramp", 12);
-        game.Wait(5);
-        game.Execute("tap");
-        game.Wait(30);
+        Play.Running("ramp", 30, 12);
         Transform runner = MainLoop.Instance.player.transform;
         Assert.True(runner.position.x > 500, $"the runner stopped at {runner.position}");
     });
