@@ -438,9 +438,9 @@ public class CameraManager : MonoBehaviour
     {
         changeRotationDamp( direction );
 
-        smoothSpeedLevel = 25f;
-
         showMoreLevelNow( true );
+
+        smoothSpeedLevel = 25f;
     }
 
     public void playerJustTurn(float direction)
@@ -648,11 +648,11 @@ public class CameraManager : MonoBehaviour
         DOTween.Kill( "BoostCamEffect", false );
         DOTween.Sequence().AppendCallback(delegate {
 
-            DOTween.To(() => cpuVar, x => cpuVar = x, finalFov, durationIn).OnUpdate(() => { gameCamera.fieldOfView = cpuVar; });
+            DOTween.To(() => cpuVar, x => cpuVar = x, finalFov, durationIn).OnUpdate(() => { gameCamera.fieldOfView = cpuVar; }).SetId("BoostCamEffect");
         
         }).SetEase( Ease.InOutSine ).AppendInterval(durationIn).AppendCallback(delegate {
 
-            DOTween.To(() => cpuVar, x => cpuVar = x, initFov, durationOut).OnUpdate(() => { gameCamera.fieldOfView = cpuVar; });
+            DOTween.To(() => cpuVar, x => cpuVar = x, initFov, durationOut).OnUpdate(() => { gameCamera.fieldOfView = cpuVar; }).SetId("BoostCamEffect");
         
         }).SetEase( Ease.InOutSine ).AppendInterval(durationOut).AppendCallback(delegate {
 

@@ -9,7 +9,7 @@ public class CameraTurnTrigger : MonoBehaviour
     private void OnEnable()
     {
         // Turn direction is copied from a DirectionTrigger on the parent if present, else stays 1.
-        GameObject parent = this.transform.parent.gameObject;
+        Transform parent = this.transform.parent;
         if (parent)
         {
             DirectionTrigger direction_trigger = parent.GetComponent<DirectionTrigger>();

@@ -87,16 +87,16 @@ public class Debriable : MonoBehaviour
                     Destroy(this.gameObject);
                 }
             });
-        // The id is a random number from 0 to 998, so two pieces can share one and a later Kill by
-        // id may cancel another piece's sequence too.
-        prevRandIdForDestorying = UnityEngine.Random.Range(0, 999);
+        // The id is this piece's own (even here, odd for the delayed conversion), so a Kill by id
+        // cancels no other piece's sequence.
+        prevRandIdForDestorying = GetInstanceID() * 2;
         seq.SetId(prevRandIdForDestorying.ToString());
     }
 
     public void setAsDebrisAfterDeday()
     {
         // Cancels the pending conversion scheduled by an earlier call, keeping at most one per
-        // piece when ids do not collide.
+        // piece.
         DOTween.Kill(prevRandIdForSettingAsDebris.ToString(), false);
         float delay = 5f + UnityEngine.Random.Range(0, 2f);
 
@@ -113,7 +113,7 @@ public class Debriable : MonoBehaviour
                     SetAsDebris(false);
                 }
             });
-        prevRandIdForSettingAsDebris = UnityEngine.Random.Range(0, 999);
+        prevRandIdForSettingAsDebris = GetInstanceID() * 2 + 1;
         seq.SetId(prevRandIdForSettingAsDebris.ToString());
     }
 
@@ -162,9 +162,11 @@ public class Debriable : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Stops tweens on the transform, such as the scale-out, so none keep running on a
-        // destroyed object.
+        // Stops tweens on the transform, such as the scale-out, and this piece's sequences, so none
+        // keep running on a destroyed object.
         transform.DOKill(); //kill all tween if killed
+        DOTween.Kill(prevRandIdForDestorying.ToString(), false);
+        DOTween.Kill(prevRandIdForSettingAsDebris.ToString(), false);
     }
 
 

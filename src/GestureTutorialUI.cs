@@ -177,6 +177,7 @@ public class GestureTutorialUI : UIPanel
 
 			closeCurrentTutorial();
 			currentTuto = TutoType.None;
+			waitingForInput = false;
 		}
 		else if (currentTuto == TutoType.SlashLongDistance)
 		{
@@ -188,6 +189,7 @@ public class GestureTutorialUI : UIPanel
 
 			closeCurrentTutorial();
 			currentTuto = TutoType.None;
+			waitingForInput = false;
 		}
 
 		// Any kill of this type marks the step as done, so DoTutorial_Slash or

@@ -736,7 +736,7 @@ public class MainLoop : GenericSingleton<MainLoop>
     {
         if (IsMainMenu)
         {
-            menuCamera_transform.Translate(Vector3.right * Time.fixedDeltaTime * 0.075f);
+            menuCamera_transform.Translate(Vector3.right * Time.deltaTime * 0.075f);
 
             Vector3 CamLootAtPosition = player_transform.position;
             CamLootAtPosition.y += menu_CameraHeigh;
@@ -927,8 +927,8 @@ public class MainLoop : GenericSingleton<MainLoop>
                 // A 5 m/s velocity change along the current run axis and direction.
                 rb.AddForce(force, ForceMode.VelocityChange);
             }
+            unstuckPlayerInProgress = false;
         }
-        unstuckPlayerInProgress = false;
     }
 
     public void playerJustRunOnSpeedArrows()

@@ -26,7 +26,7 @@ public class Missile : MonoBehaviour
         if (target == null || rb == null)
             return;
         transform.LookAt(target);
-        transform.Translate(Vector3.forward * speed * Time.fixedDeltaTime);
+        transform.Translate(Vector3.forward * speed * Time.deltaTime);
         // Reapplies the spawn rotation after LookAt so the mesh keeps its authored orientation
         // while chasing.
         transform.rotation *= originRotation;

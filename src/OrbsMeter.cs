@@ -23,14 +23,17 @@ public class OrbsMeter : UIPanel
     public void OnOrbsUpdate()
     {
         // The earlier hide sequence is killed so that each new orb restarts the timer instead of
-        // hiding the panel early.
+        // hiding the panel early. While a notification shows, its own end hides the panel.
         DOTween.Kill("Orbs");
         ActivatePanel();
         OrbsText.SetText(MainLoop.Instance.FragmentsCollectedDuringRun);
-        DOTween.Sequence().AppendInterval(TimeToDisappear).AppendCallback(() =>
+        if (!DOTween.IsTweening("Notification"))
         {
-            DeactivatePanel();
-        }).SetId("Orbs").Play();
+            DOTween.Sequence().AppendInterval(TimeToDisappear).AppendCallback(() =>
+            {
+                DeactivatePanel();
+            }).SetId("Orbs").Play();
+        }
 
         float fragments = PlayerDataManager.playerData.TotalFragments + MainLoop.Instance.FragmentsCollectedDuringRun;
 

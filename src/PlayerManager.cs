@@ -52,8 +52,8 @@ public class PlayerManager : MonoBehaviour
             SwooshVfx.DoSwoosh(RandomInt);
             if (!MainLoop.Instance.IsMainMenu) { ActivateSlashWave(); }
 
-            //Delay before ending animation
-            float delay = animator.GetCurrentAnimatorStateInfo(0).length;
+            //Delay before ending animation: the slash plays on layer 1
+            float delay = animator.GetCurrentAnimatorStateInfo(1).length;
             StartCoroutine(stopSlashAnimAfterDelay(delay));
         }
 	}

@@ -27,8 +27,8 @@ public class SandboxPlayer : MonoBehaviour
 
         ActivateSlashWave();
 
-        // The wait uses the length of layer 0's current state.
-        float delay = PlayerAnimator.GetCurrentAnimatorStateInfo(0).length;
+        // The wait uses the length of the slash, on layer 1.
+        float delay = PlayerAnimator.GetCurrentAnimatorStateInfo(1).length;
         StartCoroutine(stopSlashAnimAfterDelay(delay));
     }
 

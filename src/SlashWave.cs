@@ -24,9 +24,8 @@ public class SlashWave : MonoBehaviour
             .GetComponent<MeshFilter>().sharedMesh;
         Sword.transform.DOLocalRotate(new Vector3(0, 0, TargetSlicer.SlashAngle), 0);
         
-        // Easing applies to the whole sequence, so it also shifts when intervals and callbacks
-        // fire.
-        DOTween.Sequence().Append(transform.DOLocalMove(new Vector3(0, TargetSlicer.SlashDistanceFromPlayerY, TargetSlicer.SlashDistanceFromPlayerZ + 2), SlashWaveParameters.SlashTrailMoveTime))
+        // Easing applies to the trail move only, so intervals and callbacks fire on time.
+        DOTween.Sequence().Append(transform.DOLocalMove(new Vector3(0, TargetSlicer.SlashDistanceFromPlayerY, TargetSlicer.SlashDistanceFromPlayerZ + 2), SlashWaveParameters.SlashTrailMoveTime).SetEase(SlashWaveParameters.EaseType))
             .AppendInterval(SlashWaveParameters.DelayBeforeSwordSpawnEffect)
             .AppendCallback(() => SwordSpawnEffect.gameObject.Activate())
             .AppendCallback(() => SwordSpawnEffect.Play())
@@ -37,7 +36,6 @@ public class SlashWave : MonoBehaviour
             .AppendCallback(() => Sword.Play())
             .AppendCallback(() => Trail.Stop())
             .AppendInterval(SlashWaveParameters.DelayAfterSwordSpawn)
-            .SetEase(SlashWaveParameters.EaseType)
             .InsertCallback(duration, () =>
             {
                 var effectRenderer = SwordEffect.GetComponent<Renderer>() as ParticleSystemRenderer;

@@ -14,7 +14,9 @@ public class SpeedArrow : MonoBehaviour
 
     void addBoxCollider()
 	{
-        BoxCollider collider = gameObject.AddComponent<BoxCollider>();
+        // An arrow enabled again, as from a pool, keeps the one collider it was given.
+        BoxCollider collider = gameObject.GetComponent<BoxCollider>();
+        if (!collider) collider = gameObject.AddComponent<BoxCollider>();
         if (collider)
         {
             collider.isTrigger = true;

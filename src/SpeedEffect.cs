@@ -96,7 +96,9 @@ public class SpeedEffect : MonoBehaviour
     public void stopEffectTemporarily()
     {
         this.tpercent = 0;
-        // With the defaults, 0.002 every 0.005 s takes 500 ticks, about 2.5 s, to reach 1.
+        // With the defaults, 0.002 every 0.005 s takes 500 ticks, about 2.5 s, to reach 1. A
+        // recovery already running is restarted, not doubled.
+        this.CancelInvoke("backToPercentValue");
         this.InvokeRepeating("backToPercentValue", backToPercentSpeed, backToPercentSpeed);
     }
 

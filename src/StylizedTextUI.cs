@@ -18,9 +18,13 @@ public class StylizedTextUI : MonoBehaviour
 
     public void TriggerText(string textToShow)
     {
-        // A call made while a banner is showing is dropped, not queued.
+        // A call made while a banner is showing is dropped, not queued, and no combo banner is
+        // pending after it.
         if (isPlaying)
+        {
+            rewardSlashComboInProgress = false;
             return;
+        }
 
         isPlaying = true;
 

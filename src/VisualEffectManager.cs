@@ -60,10 +60,9 @@ public class VisualEffectManager : GenericSingleton<VisualEffectManager>
             StartCoroutine(slashObject.generateAttractedOrbs(slashObject.Frags_MainHit - slashObject.Frags_SubHit,
                 position, true));
             
-            // The gap is only checked once two main slices are counted. Example: slices at t=0, 1,
-            // 2, 3 reach the check with counts 0, 1, 2, 3, so the slice at t=3 rewards a combo of
-            // 3.
-            if (slashSequenceCounter > 1)
+            // The gap is checked from the second main slice on. Example: slices at t=0, 1, 2, 3
+            // reach the check with counts 0, 1, 2, 3, so the slice at t=3 rewards a combo of 3.
+            if (slashSequenceCounter > 0)
             {
                 var diff = Time.time - slashSequenceTime;
 

@@ -49,4 +49,14 @@ public class OrbTests
         Assert.False(GameLoader.CurrentGameConfig.GodMode);
         Assert.NotEqual(Bonus.BonusType.Invincibility, Bonus.currentBonusInProgress);
     });
+
+    [Fact]
+    public void AnUnlockNoticeStaysItsTimeWhileMoreOrbsComeIn() => Isolated.Run(static () =>
+    {
+        // The first orb of the landmark on the first platform unlocks a trail; the rest follow it.
+        Session game = Play.Running("unlock", 2.5f);
+        Assert.Contains("NEW TRAIL UNLOCKED!", game.Screen());
+        game.Wait(1.25f);
+        Assert.Contains("NEW TRAIL UNLOCKED!", game.Screen());
+    });
 }

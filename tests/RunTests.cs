@@ -63,4 +63,32 @@ public class RunTests
         Transform runner = MainLoop.Instance.player.transform;
         Assert.True(runner.position.x > 500, $"the runner stopped at {runner.position}");
     });
+
+    [Fact]
+    public void ASpeedArrowEnabledAgainPushesTheRunnerOnce() => Isolated.Run(static () =>
+    {
+        Session game = Play.Running("arrow", 3);
+        GameObject arrow = Play.Put(Config.Instance.Prefabs.prefab_SpeedArrow, 0, 50);
+        game.Wait(2.5f);
+        arrow.SetActive(false);
+        arrow.SetActive(true);
+        game.Wait(2.5f);
+        int before = Regex.Matches(Play.Printed.ToString(), "Audio: SpeedArrow").Count;
+        arrow.transform.position = MainLoop.Instance.player.transform.position + new Vector3(4, 0, 0);
+        game.Wait(0.5f);
+        Assert.Equal(before + 1, Regex.Matches(Play.Printed.ToString(), "Audio: SpeedArrow").Count);
+    });
+
+    [Fact]
+    public void ATurnAheadSpeedsUpTheCameraFollow() => Isolated.Run(static () =>
+    {
+        Session game = Play.Running("turn", 3);
+        GameObject turn = new GameObject("CameraTurnTrigger");
+        turn.transform.SetParent(new GameObject("DirectionTrigger").transform);
+        turn.AddComponent<BoxCollider>().isTrigger = true;
+        turn.AddComponent<CameraTurnTrigger>();
+        turn.transform.position = MainLoop.Instance.player.transform.position + new Vector3(2, 1, 0);
+        game.Wait(1);
+        Assert.Equal(25f, MainLoop.Instance.cameraManager.smoothSpeedLevel);
+    });
 }

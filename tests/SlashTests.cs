@@ -13,7 +13,9 @@ public class SlashTests
         int orbs = MainLoop.Instance.FragmentsCollectedDuringRun;
         Vector3 at = Play.OnScreen(enemy);
         game.Execute($"swipe {at.x} {at.y + 200} {at.x} {at.y - 200}");
-        game.Wait(1);
+        game.Wait(0.6f);
+        Assert.Equal(0f, MainLoop.Instance.player.GetComponent<Animator>().GetLayerWeight(1));
+        game.Wait(0.4f);
         Assert.True(MainLoop.Instance.FragmentsCollectedDuringRun >= orbs + 14);
         Assert.Equal(1, AnalyticsManager.Instance.enemyCount);
         Assert.Contains("Haptic: HeavyImpact", Play.Printed.ToString());
@@ -31,5 +33,20 @@ public class SlashTests
         game.Execute($"swipe {at.x} {at.y + 350} {at.x + 300} {at.y + 250}");
         Assert.True(enemy);
         Assert.False(enemy.isDebris);
+    });
+
+    [Fact]
+    public void EachDebrisPieceShrinksAwayOnItsOwnTimer() => Isolated.Run(static () =>
+    {
+        Session game = Play.Running("debris", 3);
+        Enemy first = Play.EnemyAhead(30), second = Play.EnemyAhead(40);
+        Random.InitState(7);
+        first.SetAsDebris();
+        Random.InitState(7);
+        second.SetAsDebris();
+        first.SetAsDebris();
+        game.Wait(9);
+        Assert.False(first);
+        Assert.False(second);
     });
 }
