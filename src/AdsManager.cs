@@ -299,13 +299,13 @@ public class AdsManager : GenericSingleton<AdsManager> {
 	private RewardType _currentRewardType;
 
 	/// <summary>
-	/// If nothing is loaded or loading, the finish event fires at once so the game does not wait
-	/// for an ad, and a new load starts.
+	/// If nothing is loaded yet, the finish event fires at once so the game does not wait for an
+	/// ad, and a new load starts unless one is under way.
 	/// </summary>
 	public void ShowInterstitial()
 	{
 
-		if (!adInterstitialIsReady && !adInterstitialIsRequesting)
+		if (!adInterstitialIsReady)
 		{
 			eRewardedInterstialFinishEvent.Invoke();
 			RequestInterstitial();
@@ -512,6 +512,8 @@ public class AdsManager : GenericSingleton<AdsManager> {
 			FirebaseAnalytics.LogEvent("Ad_expired", new Parameter("Ad_type", "RewardVideo"),
 												   	 new Parameter("Ad_unit", adUnitId));
 		}
+		// An expired ad cannot be shown, so the next RequestReward loads a fresh one.
+		adRewardIsReady = false;
 	}
 
 
@@ -608,6 +610,8 @@ public class AdsManager : GenericSingleton<AdsManager> {
 			FirebaseAnalytics.LogEvent("Ad_expired",new Parameter("Ad_type", "Interstitial"),
 														new Parameter("Ad_unit", adUnitId));
 		}
+		// An expired ad cannot be shown, so the next RequestInterstitial loads a fresh one.
+		adInterstitialIsReady = false;
 	}
 
 	void OnInterstitialFailedEvent(string adUnitId, string error)

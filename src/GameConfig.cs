@@ -89,7 +89,7 @@ public class GameConfig : ScriptableObject {
             Screen.SetResolution(scaledWidth, scaledHeight, true);
         }
 
-        Debug.unityLogger.logEnabled = false;
+        Debug.unityLogger.logEnabled = !DisableLogs;
     }
 
     /// <summary>

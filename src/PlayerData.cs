@@ -290,7 +290,9 @@ public class PlayerData
 
         System.Random random = new System.Random();
         // Picks a random whole minute in the window, with the end excluded. A 12:00–14:00 window
-        // gives 0..119 minutes after 12:00.
+        // gives 0..119 minutes after 12:00. A window that has already begun starts from now.
+        if (begin < DateTime.Now)
+            begin = DateTime.Now;
         time = begin + new TimeSpan(0, random.Next(0, (int)((end - begin).TotalMinutes)), 0);
 
         return Convert.ToInt32((time - DateTime.Now).TotalSeconds);
