@@ -77,8 +77,8 @@ public class FragPattern : MonoBehaviour
         mRepetition = (randomRepetition ? Random.Range(1, repetition + 1) : repetition);
         totalLength = sizeX * mRepetition + repetitionSpacer * (mRepetition - 1);
 
-        // Gives 2 to maxVertical-1 copies, e.g. 2 to 9 with the default 10; otherwise one.
-        mVertical = (Random.Range(0, 1.0f) < randomVerticalDensity ? Random.Range(2, maxVertical) : 1);
+        // Gives 2 to maxVertical-1 copies, e.g. 2 to 9 with the default 10; otherwise vertical.
+        mVertical = (Random.Range(0, 1.0f) < randomVerticalDensity ? Random.Range(2, maxVertical) : vertical);
     }
 
     [ContextMenu("Parse")]
@@ -87,7 +87,9 @@ public class FragPattern : MonoBehaviour
         if (!parsed)
         {
             parsed = true;
-            int currentSizeX = 0;
+            // A newline counts one column for the line after it, so the first line starts at one
+            // too: each line's last character is then measured.
+            int currentSizeX = 1;
             int currentSizeY = 1;
             int maxSizeX = 0;
             int maxSizeY = 0;
@@ -340,7 +342,8 @@ public class FragPattern : MonoBehaviour
         clean();
         init();
 
-        buildColumnFromPackNb(Random.Range(0, sizeX), Vector3.zero);
+        // Pack numbers count down from totalLength, so this is a column of the first repetition.
+        buildColumnFromPackNb(totalLength - Random.Range(0, sizeX), Vector3.zero);
     }
 
     [ContextMenu("BuildIt")]

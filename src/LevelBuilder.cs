@@ -76,7 +76,7 @@ public class LevelBuilder : MonoBehaviour
 	{
 		// Each new removal index builds exactly one more line after the last one created.
 		if(Config.LineIndexRemoved > 0 && Config.LineIndexRemoved != lastLineRemoved){
-			Config.LineIndexRemoved = lastLineRemoved;
+			lastLineRemoved = Config.LineIndexRemoved;
 			buildLevelLine(lastLineCreated+1, false);
 		}
 	}
@@ -130,7 +130,7 @@ public class LevelBuilder : MonoBehaviour
 
         // Once a crossing road starts, following lines continue it until the counter passes
         // CrossingRoadDepth, then it resets to -1.
-        if(isCrossingRoad > 0 || Random.Range (0f, 1f) <= CrossingRoadDensity){
+        if(isCrossingRoad >= 0 || Random.Range (0f, 1f) <= CrossingRoadDensity){
 			isCrossingRoad = isCrossingRoad+1;
 			if(isCrossingRoad > CrossingRoadDepth){
 				isCrossingRoad = -1;

@@ -349,7 +349,7 @@ public class LevelSegment : MonoBehaviour
 					platform.ramp2Type = Platform.SideType.TurnRight;
 				}
             }
-            if(platformNb == 0 && isFirstSegmentOfLevel) {
+            if(platformNb == 1 && isFirstSegmentOfLevel) {
             	    platform.ramp1Type = Platform.SideType.NoRamp;
             }
 
@@ -561,10 +561,13 @@ public class LevelSegment : MonoBehaviour
 				            var newSecondaryPosY = pos.y + FloorHeight * ((posSecondary.x - pos.x) / 10 + 1);
 				            // Above an upward mountain, a secondary must clear the slope by 4
 				            // floors. If it does not, it is lifted 3 to 4 floors above the slope.
-				            // The adjusted height is what populatePlatform and the next secondary
-				            // use.
+				            // The adjusted height is where it is built, and what populatePlatform
+				            // and the next secondary use.
 				            if (posSecondary.y - FloorHeight * 4 < newSecondaryPosY)
+				            {
 					            posSecondary.y = newSecondaryPosY + Random.Range(3, 5) * FloorHeight;
+					            goSecondary_transform.position = posSecondary;
+				            }
 			            }
 			            // Each secondary checks the mountain of the one below it, not of the main
 			            // platform.
@@ -647,6 +650,8 @@ public class LevelSegment : MonoBehaviour
             }
             
             pos.x += size.x;
+            // The next platform starts where a mountain ends.
+            pos.y = currentPosY;
 
             // ---------------------- VERTICAL
             if (platform.ramp2Type == Platform.SideType.TurnLeft || platform.ramp2Type == Platform.SideType.TurnRight) {
@@ -929,7 +934,7 @@ public class LevelSegment : MonoBehaviour
 		    
 		    // ------------ STARS
 
-		    if (currentPackNb < -3 && cooldown <= 0 && Random.Range(0f,1f) < starsDensity * proportionalSecondaryRatio && s > sSlashTutorialEnemy)
+		    if (starsEnabled && currentPackNb < -3 && cooldown <= 0 && Random.Range(0f,1f) < starsDensity * proportionalSecondaryRatio && s > sSlashTutorialEnemy)
 		    {
 				currentIsAirPattern = Random.Range(0f, 1f) < airPatternDensity;
 
@@ -951,7 +956,7 @@ public class LevelSegment : MonoBehaviour
 			    currentFragPattern =
 				    go.GetComponent<FragPattern>();
 			    
-			    plt.transform.transform.parent =
+			    go.transform.parent =
 				    plt.transform;
 
 			    if (currentFragPattern) {

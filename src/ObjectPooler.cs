@@ -37,6 +37,8 @@ public class ObjectPooler : GenericSingleton<ObjectPooler>
         {
 
             GameObject go = FragmentPoolContainer.GetChild(0).gameObject;
+            // Taken out of the pool, so the next call gets another fragment.
+            go.transform.SetParent(null);
             go.Activate();
             return go;
         }

@@ -186,6 +186,8 @@ public class Platform : MonoBehaviour
     public float speedArrowDensity = 0.2f;
 
     public List<GameObject> Platforms = new List<GameObject>();
+    // How many merged meshes MergePlaforms put first among the children.
+    int mergedMeshCount;
 
 
 
@@ -624,6 +626,7 @@ public class Platform : MonoBehaviour
             ci.transform = child.transform.localToWorldMatrix;
             cis[material].Add(ci);
         }
+        mergedMeshCount = cis.Count;
           foreach (var item in cis.Keys)
         {
             GameObject go = new GameObject();
@@ -637,7 +640,8 @@ public class Platform : MonoBehaviour
             mf.sharedMesh.CombineMeshes(cis[item].ToArray(), true, true);
             mr.sharedMaterial = item;
             go.transform.SetParent(transform);
-            // Keeps a merged mesh at child index 0, which OnDestroy reads to free its mesh.
+            // Keeps the merged meshes first among the children, where OnDestroy reads them to free
+            // their meshes.
             go.transform.SetAsFirstSibling();
             go.tag = platformString;
         }
@@ -651,15 +655,18 @@ public class Platform : MonoBehaviour
 
     private void OnDestroy()
     {
-        Transform mergedMesh = transform.GetChild(0);
-        if(mergedMesh)
+        for (int i = 0; i < mergedMeshCount; i++)
         {
-            MeshFilter filter = mergedMesh.GetComponent<MeshFilter>();
-            if(filter)
+            Transform mergedMesh = transform.GetChild(i);
+            if(mergedMesh)
             {
-                // Meshes made with new Mesh are not freed along with their GameObject, so the
-                // shared mesh is destroyed explicitly.
-                Destroy(filter.sharedMesh);
+                MeshFilter filter = mergedMesh.GetComponent<MeshFilter>();
+                if(filter)
+                {
+                    // Meshes made with new Mesh are not freed along with their GameObject, so the
+                    // shared mesh is destroyed explicitly.
+                    Destroy(filter.sharedMesh);
+                }
             }
         }
     }
@@ -901,6 +908,8 @@ public class Platform : MonoBehaviour
         // Children are listed first and destroyed afterward rather than while enumerating the
         // transform.
         children.ForEach(child => Destroy(child));
+        Platforms.Clear();
+        mergedMeshCount = 0;
 
         BoxCollider collider1 = GetComponent<BoxCollider>();
         collider1.center = Vector3.zero;

@@ -69,6 +69,8 @@ public class SegmentsManager : MonoBehaviour {
 		levelLastPosY = 0;
 		levelLastPosZ = 0;
 		segmentIndexInLevel = 1;
+		levelPreviousWasWarp = false;
+		levelPreviousWasVertical = false;
 
 		levelPreviousPlatform = null;
 		levelPreviousSecondariesPositions = null;

@@ -54,9 +54,20 @@ public class OrbTests
     public void AnUnlockNoticeStaysItsTimeWhileMoreOrbsComeIn() => Isolated.Run(static () =>
     {
         // The first orb of the landmark on the first platform unlocks a trail; the rest follow it.
-        Session game = Play.Running("unlock", 2.5f);
+        Session game = Play.Running("unlock", 1);
+        for (int i = 0; i < 90 && !game.Screen().Contains("NEW TRAIL UNLOCKED!"); i++) game.Frames(1);
+        game.Wait(2);
         Assert.Contains("NEW TRAIL UNLOCKED!", game.Screen());
-        game.Wait(1.25f);
-        Assert.Contains("NEW TRAIL UNLOCKED!", game.Screen());
+    });
+
+    [Fact]
+    public void APatternPlacesAnOrbForEachOfItsCharacters() => Isolated.Run(static () =>
+    {
+        Session game = Play.Running("pattern", 1);
+        GameObject line = Config.Instance.Prefabs.prefabs_fragPatterns.Find(p => p.name == "LineOfOrbs");
+        FragPattern pattern = Play.Put(line, 0, 30).GetComponent<FragPattern>();
+        pattern.buildIt(false);
+        game.Frames(1);
+        Assert.Equal(8, pattern.GetComponentsInChildren<Fragment>().Length);
     });
 }

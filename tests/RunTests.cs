@@ -58,10 +58,10 @@ public class RunTests
     [Fact]
     public void ARunWithNoInputRunsUpTheRampToAHigherLevel() => Isolated.Run(static () =>
     {
-        // On this seed the level at x 466 starts 2.5 m higher, with a start ramp.
-        Play.Running("ramp", 30, 12);
+        // On this seed the runner goes down a ramp at x 99, then up the next level's start ramp at x 104.
+        Play.Running("ramp", 13, 7);
         Transform runner = MainLoop.Instance.player.transform;
-        Assert.True(runner.position.x > 500, $"the runner stopped at {runner.position}");
+        Assert.True(runner.position.x > 120, $"the runner stopped at {runner.position}");
     });
 
     [Fact]

@@ -20,11 +20,13 @@ public class SandboxTests
     [Fact]
     public void MissilesComeOverTimeTheCityIsBuiltInLinesAndTheArrowKeysSpinTheWheel() => Isolated.Run(static () =>
     {
-        var game = new Session(Play.Folder("sandbox"), 1, "sandbox");
+        var game = new Session(Play.Folder("sandbox"), 2, "sandbox");
         game.Wait(1);
         Assert.Empty(Object.FindObjectsOfType<Missile>());
         Assert.Equal(23, Object.FindObjectsOfType<LevelObject>().Select(l => l.LineIndex).Where(i => i >= 0).Distinct().Count());
         Assert.NotEmpty(Object.FindObjectsOfType<CustomBuilding>());
+        // A crossing road runs on over the next lines, with a car lane in its middle.
+        Assert.NotEmpty(Object.FindObjectsOfType<CarLane>());
         Assert.All(Object.FindObjectsOfType<CustomBuilding>(), b => Assert.Equal(b.numberOfFloors + 2, b.transform.childCount));
         game.Execute("key UpArrow 1");
         game.Wait(3.5f);
