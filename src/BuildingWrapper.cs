@@ -185,7 +185,7 @@ public class BuildingWrapper : MonoBehaviour
 		CScape.BuildingModifier	buildingScript = (mainBuilding.GetComponent(typeof(CScape.BuildingModifier)) as CScape.BuildingModifier);
 		
 		//daylight colours
-		int i = Random.Range(0, (nightColors.Length -1));
+		int i = Random.Range(0, nightColors.Length);
 		// Integer Random.Range excludes its upper bound, so this gives 0 to 8. The next three
 		// floor a 0 to 1 channel times 9, so r = 0.5 gives 4.
 		buildingScript.colorVariation.x = Random.Range(0, 9);

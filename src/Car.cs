@@ -66,9 +66,8 @@ public class Car : MonoBehaviour
     {
         if (this.speed > 0f)
         {
-            // Moves by fixedDeltaTime every frame, so speed follows frame rate rather than
-            // seconds.
-            this.m_transform.Translate(Vector3.forward * (this.speed * Time.fixedDeltaTime));
+            // Speed is in units per second.
+            this.m_transform.Translate(Vector3.forward * (this.speed * Time.deltaTime));
         }
         if (!this.direction && this.m_transform.localPosition.z >= this.lineDepth)
         {

@@ -25,9 +25,9 @@ public class CarLane : MonoBehaviour {
 	{
 		float posi = 0;
 		
-		// Random.Range is drawn again at each check, so the level count varies per run. At least
-		// one level is built, and at most maxNblevels - 1.
-		for(int j=0; j < Random.Range(1, maxNblevels); j++)
+		// At least one level is built, and at most maxNblevels - 1.
+		int nbLevels = Random.Range(1, maxNblevels);
+		for(int j=0; j < nbLevels; j++)
 		{
 			// With distanceBtwDirections 1.5, the two directions sit at x = -1.25 and x = +1.25.
 			posi = -0.5f - distanceBtwDirections/2f;
@@ -44,6 +44,8 @@ public class CarLane : MonoBehaviour {
 		// One speed per line keeps the spacing between its cars constant.
 		float speed = Random.Range(carSpeedMin, carSpeedMax);
 		bool first = false;
+		// This line's cars follow those of the lines built before it.
+		int firstCarIndex = transform.childCount;
 
         float pos = 0;
         while (pos < lineDepth)
@@ -75,7 +77,7 @@ public class CarLane : MonoBehaviour {
             if (!first && pos > lineDepth / 2f)
             {
                 first = true;
-                Transform firstCarTransform = transform.GetChild(0).transform;
+                Transform firstCarTransform = transform.GetChild(firstCarIndex).transform;
                 firstCarTransform.localPosition = new Vector3(posi, heigth, pos);
             }
 

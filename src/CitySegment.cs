@@ -173,7 +173,7 @@ public class CitySegment : MonoBehaviour
 		foreach (Transform child in transform) {
 			allChildren.Add(child.gameObject);
 		}		
-		allChildren.ForEach(child => Destroy(child));
+		allChildren.ForEach(child => DestroyImmediate(child));
 	}
 
 	public void buildIt(bool fromEditor) {
@@ -182,9 +182,9 @@ public class CitySegment : MonoBehaviour
 
 		if (cityRuleArrayX == null) {
 			// Sized from the minimum block, sidewalk and street sizes, e.g. 200 / (14 + 2 + 2) =
-			// 11 entries.
-			int buildingMaxNumberX = (int)distance / (blockDistances + sidewalkSizeX + streetSizeX);
-			int buildingMaxNumberZ = (int)depth / (blockDistances + sidewalkSizeZ + streetSizeZ);
+			// 11 entries, and one more for a last block that starts just before the end.
+			int buildingMaxNumberX = (int)distance / (blockDistances + sidewalkSizeX + streetSizeX) + 1;
+			int buildingMaxNumberZ = (int)depth / (blockDistances + sidewalkSizeZ + streetSizeZ) + 1;
 			numberOfBuildingsX = 0;
 			numberOfBuildingsZ = 0;
 			cityRuleArrayX = new Vector4[buildingMaxNumberX];
@@ -250,7 +250,7 @@ public class CitySegment : MonoBehaviour
 
 		// The Z offset that shifts the grid back, e.g. a start of 50 gives 150, minus that entry's
 		// street and sidewalk.
-		float additionalWidth = cityRuleArrayZ [belowDepth].y * 3.0f -cityRuleArrayX [belowDepth].w - cityRuleArrayX [belowDepth].z;
+		float additionalWidth = cityRuleArrayZ [belowDepth].y * 3.0f -cityRuleArrayZ [belowDepth].w - cityRuleArrayZ [belowDepth].z;
 
 		for (int x=0; x<numberOfBuildingsX; x++)
 		{
@@ -434,15 +434,15 @@ public class CitySegment : MonoBehaviour
 				List<List<CombineInstance>> ciArray2 = new List<List<CombineInstance>>();
 				
 				// Splits combined meshes at about 30000 vertices each. The mesh that crosses the
-				// limit starts a new group and its vertices are not counted, e.g. 20000, 15000,
-				// 5000 gives [20000] and [15000, 5000].
+				// limit starts a new group and the count, e.g. 20000, 15000, 5000 gives [20000] and
+				// [15000, 5000].
 				for(int i = 0; i < ciArray.Count ; i ++)
 				{
 					vertCount += ciArray[i].mesh.vertexCount;
 					
 					if(vertCount > 30000){
 						ciArray2.Add(new List<CombineInstance>(){ciArray[i]});
-						vertCount = 0;
+						vertCount = ciArray[i].mesh.vertexCount;
 					}else{
 						if(!ciArray2.Any())
 							ciArray2.Add(new List<CombineInstance>());
@@ -576,6 +576,14 @@ public class CitySegment : MonoBehaviour
 				index = i2;
 				break;
 			}
+		}
+
+		// A material beyond the last slot gets a new slot at the end.
+		if (index == combineInstance.Length)
+		{
+			System.Array.Resize(ref combineInstance, index + 1);
+			combineInstance[index].material = m;
+			combineInstance[index].combineInstances = new  List<KeyValuePair<GameObject, CombineInstance>>();
 		}
 
 		MeshFilter mf = child.GetComponent<MeshFilter>();

@@ -409,7 +409,8 @@ public class RooftopGenerator : MonoBehaviour {
             var isStructGroup = child.GetComponent<StructureGroup>() != null;
             var isRooftopLine = child.GetComponent<RooftopLine>() != null;
             // LOD groups contribute only their last child. Structure groups and lines contribute
-            // each child's first child, or the child itself if it has none.
+            // each child's first child, or the child itself if it has none. Other objects with
+            // children contribute their first child.
             if (child.childCount > 0 || isStructGroup || isRooftopLine)
             {
                 if (isLodGroup && !isStructGroup && !isRooftopLine)
@@ -422,6 +423,10 @@ public class RooftopGenerator : MonoBehaviour {
                         var sChild = child.GetChild(j);
                         childrenToCombine.Add(sChild.childCount > 0 ? sChild.GetChild(0) : sChild);
                     }
+                }
+                else
+                {
+                    childrenToCombine.Add(child.GetChild(0));
                 }
             }
             else
@@ -450,11 +455,11 @@ public class RooftopGenerator : MonoBehaviour {
                 {
                     vertCount += combInstance[meshI].combineInstances[j].mesh.vertexCount;
                     // Splits batches so no combined mesh passes roughly 30000 vertices. The
-                    // instance that crosses the limit starts a new batch.
+                    // instance that crosses the limit starts a new batch and its count.
                     if (vertCount > RooftopCombineInstanceStruct.VertCountLimit)
                     {
                         ciArray2.Add(new List<CombineInstance>() {combInstance[meshI].combineInstances[j]});
-                        vertCount = 0;
+                        vertCount = combInstance[meshI].combineInstances[j].mesh.vertexCount;
                     }
                     else
                     {

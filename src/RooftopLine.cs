@@ -78,7 +78,7 @@ public enum LineType {
 
 					i += x + spacing;
 				} else {
-					Destroy(obj);
+					DestroyImmediate(obj);
 					break;
 				}
 			} else {
@@ -95,6 +95,6 @@ public enum LineType {
 		// being iterated.
 		var children = new List<GameObject>();
 		foreach (Transform child in transform) children.Add(child.gameObject);
-		children.ForEach(child => Destroy(child));
+		children.ForEach(child => DestroyImmediate(child));
 	}
 }

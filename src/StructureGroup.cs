@@ -73,7 +73,7 @@ public class StructureGroup : MonoBehaviour {
 		// Children are collected first, so the transform is not enumerated while they are being
 		// destroyed.
 		foreach (Transform child in transform) children.Add(child.gameObject);
-		children.ForEach(child => Destroy(child));
+		children.ForEach(child => DestroyImmediate(child));
 	}
 
 

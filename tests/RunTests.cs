@@ -58,8 +58,8 @@ public class RunTests
     [Fact]
     public void ARunWithNoInputRunsUpTheRampToAHigherLevel() => Isolated.Run(static () =>
     {
-        // On this seed the runner goes down a ramp at x 99, then up the next level's start ramp at x 104.
-        Play.Running("ramp", 13, 7);
+        // On this seed the level at x 98 starts 2.5 m higher, with a start ramp.
+        Play.Running("ramp", 13, 3);
         Transform runner = MainLoop.Instance.player.transform;
         Assert.True(runner.position.x > 120, $"the runner stopped at {runner.position}");
     });
@@ -90,5 +90,18 @@ public class RunTests
         turn.transform.position = MainLoop.Instance.player.transform.position + new Vector3(2, 1, 0);
         game.Wait(1);
         Assert.Equal(25f, MainLoop.Instance.cameraManager.smoothSpeedLevel);
+    });
+
+    [Fact]
+    public void ACityOfBlocksAllOfTheLeastSizeIsBuiltWhole() => Isolated.Run(static () =>
+    {
+        Session game = Play.Start("blocks");
+        game.Wait(1);
+        CitySegment city = Object.FindObjectOfType<CitySegment>();
+        city.cleanForEditor();
+        city.maxBlockDistances = city.blockDistances;
+        city.buildForEditor();
+        // Twelve 14 m blocks with their 2 m sidewalks and streets start before the segment's 200 m end.
+        Assert.Equal(11 * 14 + 2 + 2, city.realDistance);
     });
 }

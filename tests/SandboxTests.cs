@@ -25,8 +25,9 @@ public class SandboxTests
         Assert.Empty(Object.FindObjectsOfType<Missile>());
         Assert.Equal(23, Object.FindObjectsOfType<LevelObject>().Select(l => l.LineIndex).Where(i => i >= 0).Distinct().Count());
         Assert.NotEmpty(Object.FindObjectsOfType<CustomBuilding>());
-        // A crossing road runs on over the next lines, with a car lane in its middle.
+        // A crossing road runs on over the next lines, with a car lane in its middle, each car on its direction's side.
         Assert.NotEmpty(Object.FindObjectsOfType<CarLane>());
+        Assert.All(Object.FindObjectsOfType<Car>(), c => Assert.Equal(c.direction, c.transform.localPosition.x < 0));
         Assert.All(Object.FindObjectsOfType<CustomBuilding>(), b => Assert.Equal(b.numberOfFloors + 2, b.transform.childCount));
         game.Execute("key UpArrow 1");
         game.Wait(3.5f);

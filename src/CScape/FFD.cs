@@ -45,11 +45,14 @@ namespace CScape
                 // One-shot, so the handles can be moved freely afterwards.
                 align = false;
             }
+            // The mesh made on the frame before is freed; DestroyImmediate works in edit mode too.
+            if (newMesh != null && newMesh != meshOriginal)
+                DestroyImmediate(newMesh);
             newMesh = new Mesh();
             Vector3[] vertices = meshOriginal.vertices;
             for (int i = 0;i<vertices.Length;i++)
             {
-                vertices[i] = vertices[i] - new Vector3(bounds.center.x,0, bounds.center.y);
+                vertices[i] = vertices[i] - new Vector3(bounds.center.x,0, bounds.center.z);
                 // Blends the bottom-edge x mapping into the top-edge one by depth: with size.z 4
                 // and z 1, weight is (1+2)/4 = 0.75.
                 float xTwist = Mathf.LerpUnclamped(Remap(vertices[i].x, ((Vector3)bounds.size).x * -0.5f, ((Vector3)bounds.size).x * 0.5f, LDG.transform.localPosition.x, RDG.transform.localPosition.x), Remap(vertices[i].x, ((Vector3)bounds.size).x * -0.5f, ((Vector3)bounds.size).x * 0.5f, LTG.transform.localPosition.x, RTG.transform.localPosition.x), (vertices[i].z + ((Vector3)bounds.size).z*0.5f)/((Vector3)bounds.size).z);
