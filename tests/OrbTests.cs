@@ -53,11 +53,19 @@ public class OrbTests
     [Fact]
     public void AnUnlockNoticeStaysItsTimeWhileMoreOrbsComeIn() => Isolated.Run(static () =>
     {
-        // The first orb of the landmark on the first platform unlocks a trail; the rest follow it.
-        Session game = Play.Running("unlock", 1);
-        for (int i = 0; i < 90 && !game.Screen().Contains("NEW TRAIL UNLOCKED!"); i++) game.Frames(1);
+        Play.Veteran("unlock");
+        Session game = Play.Start("unlock");
+        // No orbs in the level: the first of the two put here unlocks a trail, the second follows it.
+        GameLoader.CurrentGameConfig.starsEnabled = false;
+        game.Wait(4);
+        game.Execute("tap");
         game.Wait(2);
+        Play.Put(Config.Instance.Prefabs.prefab_Currency, 2, 1);
+        Play.Put(Config.Instance.Prefabs.prefab_Currency, 3, 1);
+        Play.Hint(game, "NEW TRAIL UNLOCKED!");
+        game.Wait(1.7f);
         Assert.Contains("NEW TRAIL UNLOCKED!", game.Screen());
+        Assert.Equal(2, MainLoop.Instance.FragmentsCollectedDuringRun);
     });
 
     [Fact]

@@ -39,6 +39,14 @@ public static class Play
         return game;
     }
 
+    /// <summary>Plays on until the text is on the screen, then leaves time for the game to take input.</summary>
+    public static void Hint(Session game, string text)
+    {
+        for (int i = 0; i < 300 && !game.Screen().Contains(text); i++) game.Frames(3);
+        Xunit.Assert.Contains(text, game.Screen());
+        game.Wait(0.5f);
+    }
+
     /// <summary>An enemy standing on the runner's platform, the given metres ahead, spawned the game's way.</summary>
     public static Enemy EnemyAhead(float metres)
     {

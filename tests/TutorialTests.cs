@@ -5,14 +5,6 @@ using Xunit;
 
 public class TutorialTests
 {
-    /// <summary>Plays on until the hint is on the screen, then leaves time for the game to take input.</summary>
-    static void Hint(Session game, string text)
-    {
-        for (int i = 0; i < 300 && !game.Screen().Contains(text); i++) game.Frames(3);
-        Assert.Contains(text, game.Screen());
-        game.Wait(0.5f);
-    }
-
     [Fact]
     public void TheFirstRunSlowsTimeForTheFirstHintAndATapClosesIt() => Isolated.Run(static () =>
     {
@@ -20,7 +12,7 @@ public class TutorialTests
         Session game = Play.Start("hint");
         game.Wait(5);
         game.Execute("tap");
-        Hint(game, "TAP & HOLD TO JUMP");
+        Play.Hint(game, "TAP & HOLD TO JUMP");
         Assert.True(Time.timeScale < 0.1f);
         game.Execute("tap");
         Assert.Equal(1f, Time.timeScale);
@@ -36,18 +28,18 @@ public class TutorialTests
         Session game = Play.Start("tutorial");
         game.Wait(5);
         game.Execute("tap");
-        Hint(game, "TAP & HOLD TO JUMP");
+        Play.Hint(game, "TAP & HOLD TO JUMP");
         game.Execute("tap");
-        Hint(game, "TRY A TRIPLE JUMP!");
+        Play.Hint(game, "TRY A TRIPLE JUMP!");
         game.Execute("tap");
-        Hint(game, "SWIPE IT TO SLASH IT");
+        Play.Hint(game, "SWIPE IT TO SLASH IT");
         Enemy enemy = Object.FindObjectsOfType<Enemy>().First(e => e.isTutorialEnemy && e.TutorialType == SlashTutorialType.Slash);
         Vector3 at = Play.OnScreen(enemy);
         game.Execute($"swipe {at.x} {at.y + 200} {at.x} {at.y - 200}");
-        Hint(game, "SLASH DISTANT ENEMIES!");
+        Play.Hint(game, "SLASH DISTANT ENEMIES!");
         at = Play.OnScreen(Object.FindObjectsOfType<Enemy>().First(e => e.isTutorialEnemy && e.TutorialType == SlashTutorialType.LongDistance));
         game.Execute($"swipe {at.x} {at.y + 200} {at.x} {at.y - 200}");
-        Hint(game, "HOLD FOR LONG JUMP!");
+        Play.Hint(game, "HOLD FOR LONG JUMP!");
         Assert.DoesNotContain("Tutorial_jump_death", Play.Printed.ToString());
         game.Execute("tap");
         game.Wait(2);
@@ -59,13 +51,13 @@ public class TutorialTests
         Assert.Equal(0, PlayerDataManager.playerData.HighScore);
         Assert.DoesNotContain("MoPub: showing", Play.Printed.ToString());
 
-        Hint(game, "TAP & HOLD TO JUMP");
+        Play.Hint(game, "TAP & HOLD TO JUMP");
         game.Execute("tap");
-        Hint(game, "TRY A TRIPLE JUMP!");
+        Play.Hint(game, "TRY A TRIPLE JUMP!");
         game.Execute("tap");
-        Hint(game, "HOLD FOR LONG JUMP!");
+        Play.Hint(game, "HOLD FOR LONG JUMP!");
         game.Execute("hold 1.6");
-        Hint(game, "EPIC JUMP!");
+        Play.Hint(game, "EPIC JUMP!");
         Assert.Equal(0, MainLoop.GestureUICounter);
         game.Execute("quit");
         Assert.Contains("\"isTutorialCompleted\":true", File.ReadAllText(Path.Combine(Play.Folder("tutorial"), "PlayerData.json")));
