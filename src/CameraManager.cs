@@ -57,6 +57,7 @@ public class CameraManager : MonoBehaviour
     public float showMoreDuration = 1f;
 
     private bool mShowMoreLevel;
+    private bool mShowMoreOnTurn;
 
     public float smoothSpeedLevel = 3f;
 
@@ -265,8 +266,6 @@ public class CameraManager : MonoBehaviour
                     desiredDistance = defaultDistance;
 
                     maxSpeedDst = 1000000f;
-
-                    speedDistance = 3f;
                 }
                 else if ( mShowMoreLevel )
                 {
@@ -275,7 +274,7 @@ public class CameraManager : MonoBehaviour
                     speedDistance = smoothSpeedLevel;
                     desiredDistance = showMoreLevelDistance;
 
-                    smoothSpeedDistance = smoothSpeedShowMore;
+                    smoothSpeedDistance = mShowMoreOnTurn ? smoothSpeedShowMoreOnTurn : smoothSpeedShowMore;
                 }
                 else
                 {
@@ -466,6 +465,7 @@ public class CameraManager : MonoBehaviour
     public void showMoreLevelNow( bool isForTurn=false )
     {
         mShowMoreLevel = true;
+        mShowMoreOnTurn = isForTurn;
 
         smoothSpeedLevel = 3f;
 

@@ -200,13 +200,15 @@ public class Enemy : Debriable
     /// <param name="vertical">If set to <c>true</c> means the enemy is going Horizontal if it is runned</param>
     public void setVerticalDirection(bool vertical, float d)
     {
+        bool sameAxis = isVertical == vertical;
         isVertical = vertical;
         direction = d;
         if (rb)
         {
             Vector3 vel = rb.velocity;
-            // Swapping X and Z carries the current speed over to the new running axis.
-            vel = new Vector3(vel.z, 0, vel.x);
+            // Swapping X and Z carries the current speed over to the new running axis; a turn
+            // around on the same axis reverses it. The fall speed is kept.
+            vel = sameAxis ? new Vector3(-vel.x, vel.y, -vel.z) : new Vector3(vel.z, vel.y, vel.x);
             rb.velocity = vel;
         }
     }
