@@ -57,6 +57,8 @@ public class MainScene
             g.Low = new AndroidGraphicsBucket { GraphicsMemorySize = 512, SystemMemorySize = 1500, ProcessorCount = 4, ShaderLevel = 35 };
             for (int i = 0; i < 4; i++) g.GameConfigs.Add(Config_(i));
         });
+        using (var names = new System.IO.StreamReader(typeof(PlayerData).Assembly.GetManifestResourceStream("RandomNames")))
+            Resources.Register("RandomNames", new TextAsset { text = names.ReadToEnd() });
         Obj("PlayerDataManager").Add<PlayerDataManager>();
         Obj("SessionManager").Add<SessionManager>();
     }

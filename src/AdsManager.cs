@@ -234,7 +234,7 @@ public class AdsManager : GenericSingleton<AdsManager> {
 		string firstAd = PlayerDataManager.playerData.isFirstAddEver 
 														? timeFirstLogin.ToString() 
 														: false.ToString();
-		string firstImpression = false.ToString();
+		string firstImpression = GenericSingleton<AnalyticsManager>.Instance.isFirstImpressionOfSession.ToString();
 
 		//AppsFlyer
 		AppsFlyer.trackEvent("ad_watched", "");
@@ -242,7 +242,7 @@ public class AdsManager : GenericSingleton<AdsManager> {
 
 		//FB analytic
 		GenericSingleton<AnalyticsManager>.Instance.LogEventFacebook(PlayerDataManager.playerData.ReviveCount, 
-																					"InterstitialWatched", "NumberOfAds");
+																					"ReviveWatched", "NumberOfAds");
 		GenericSingleton<AnalyticsManager>.Instance.LogEventFacebook(PlayerDataManager.playerData.X2Count, 
 																					"RewardedWatched", "NumberOfAds");
 
@@ -352,7 +352,7 @@ public class AdsManager : GenericSingleton<AdsManager> {
 			GenericSingleton<AnalyticsManager>.Instance.CheckAnalyticData(AdsType.Interstitial, false, RewardType.None);
 			int timeFirstLogin = (int)(DateTime.Now - GenericSingleton<AnalyticsManager>.Instance.loginTime).TotalSeconds;
 			string firstAd = PlayerDataManager.playerData.isFirstAddEver ? timeFirstLogin.ToString() : false.ToString();
-			string firstImpression = false.ToString();
+			string firstImpression = GenericSingleton<AnalyticsManager>.Instance.isFirstImpressionOfSession.ToString();
 
 			//AppsFlyer
 			AppsFlyer.trackEvent("ad_watched", "");
@@ -575,12 +575,11 @@ public class AdsManager : GenericSingleton<AdsManager> {
 			eRewardedVideoCloseRewardReviveEvent.Invoke();
 		}
 		
+		FirebaseAnalytics.LogEvent("Ad_close", new Parameter("Ad_type", _currentRewardType.ToString()),
+													 new Parameter("Completed", isRewarded ? "Yes" : "No"));
+
 		// Reset on every close so the next ad starts out not rewarded.
 		isRewarded = false;
-
-		
-		FirebaseAnalytics.LogEvent("Ad_close", new Parameter("Ad_type", _currentRewardType.ToString()),
-													 new Parameter("Completed", "No"));
 	}
 
 	void OnRewardedVideoLeavingApplicationEvent(string adUnitId)

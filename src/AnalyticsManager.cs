@@ -105,12 +105,12 @@ public class AnalyticsManager : GenericSingleton<AnalyticsManager>
     }
 
     /// <summary>
-    /// Before an ad shows: whether it is the session's first impression, and for a rewarded ad whether it
-    /// is the player's first of its kind, from the saved time of the last one, which it then stamps.
+    /// Before an ad shows: for a rewarded ad whether it is the player's first of its kind, from the saved
+    /// time of the last one, which it then stamps. The session's first impression stays set until the
+    /// ad's event has read it.
     /// </summary>
     public void CheckAnalyticData(AdsType adType, bool isFirstImpression, RewardType rewardType)
     {
-        isFirstImpressionOfSession = isFirstImpression;
         if (adType != AdsType.Reward)
             return;
 

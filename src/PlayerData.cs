@@ -189,11 +189,11 @@ public class PlayerData
 			// Personalized data notifications
 			for (int i = 0; i < dataNotifFrequencies.Length; i++)
 			{
-                int randomFormat = UnityEngine.Random.Range(0, 3);
+                int randomFormat = UnityEngine.Random.Range(0, dataNotifs.Length);
 				float time = 24*60*60*1*dataNotifFrequencies[i];
 
-                // Index 0 takes the high score with an "m" suffix. Indices 1 and 2 take
-                // HighestDistrict.
+                // Index 0 takes the high score with an "m" suffix, index 3 a random name, and
+                // indices 1 and 2 take HighestDistrict.
                 if (randomFormat == 0)
                 {
                     UM_NotificationController.Instance.ScheduleLocalNotification("Slashrun", 
