@@ -29,6 +29,8 @@ public class LevelSegment : MonoBehaviour
 	public float minPlatformY = 15;
 	
 	public float maxPlatformY = 50;
+
+	private bool additionalFloorsAdded;
 	
 	public float HeightChangePercent = .7f;
 	
@@ -156,9 +158,10 @@ public class LevelSegment : MonoBehaviour
 
         int additionalFloors = GameLoader.CurrentGameConfig.AdditionalFloors;
         
-        if(additionalFloors > 0) {
-           // These fields are raised in place, so each call to buildIt raises them again. For
+        if(additionalFloors > 0 && !additionalFloorsAdded) {
+           // These fields are raised in place, once, so a rebuild does not raise them again. For
            // example, 3 additional floors add 2.4 to both bounds.
+           additionalFloorsAdded = true;
            maxPlatformY += additionalFloors * 0.8f;
            minPlatformY += additionalFloors * 0.8f;
         }
@@ -362,6 +365,11 @@ public class LevelSegment : MonoBehaviour
                 prevRampPlatformIndex = previousPlatform.PlatformIndex;
             }
             
+            // Drawn before the building and the secondaries, which are sized from it. District
+            // platforms keep their length and are not populated below.
+            if (!platform.isDistrict) {
+	            platform.length = Random.Range(minPlatformLength, maxPlatformLength);
+            }
             platform.randomizeBuilding();
             if (platform.isBuilding) 
             {
@@ -602,10 +610,6 @@ public class LevelSegment : MonoBehaviour
             
             previousPlatform = platform;
 
-            // District platforms keep their length and are not populated below.
-            if (!platform.isDistrict) {
-	            platform.length = Random.Range(minPlatformLength, maxPlatformLength);
-            }
             bool isFirstPlatform = false;
             
             if (isFirstSegmentOfLevel) {

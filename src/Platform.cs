@@ -131,9 +131,9 @@ public class Platform : MonoBehaviour
 
     void Randomize()
     {
-        randomizeType();
-        // Gives a length from 1 to 9.
+        // Gives a length from 1 to 9, drawn first so the building decision sees it.
         length = UnityEngine.Random.Range(1, 10);
+        randomizeType();
     }
 
     [Header("Parameters")]
