@@ -497,13 +497,12 @@ public class CitySegment : MonoBehaviour
 				}
 			}
 
-			// Buildings with nested pieces keep everything, since those pieces were not merged.
-			if(hasChilds)
-				continue;
-
 			for (int i2 = 0; i2 < Building.childCount; i2++) 
 			{				
 				Transform child = Building.GetChild (i2);
+				// Nested pieces keep everything, since they were not merged.
+				if(child.childCount > 0)
+					continue;
 				
 				Destroy (child.GetComponent<MeshFilter> ());
 				Destroy (child.GetComponent<MeshRenderer> ());
@@ -511,6 +510,11 @@ public class CitySegment : MonoBehaviour
 				Destroy (child.GetComponent<RandomLongDistance> ());
 				Destroy (child.GetComponent<Hologram>());
 			}
+
+			// Buildings with nested pieces keep their wrapper and rooftop.
+			if(hasChilds)
+				continue;
+
 			Destroy (Building.GetComponent<BuildingWrapper> ());
 			Destroy (Building.GetComponent<RooftopGenerator> ());
 		}
