@@ -365,11 +365,9 @@ public class LevelSegment : MonoBehaviour
                 prevRampPlatformIndex = previousPlatform.PlatformIndex;
             }
             
-            // Drawn before the building and the secondaries, which are sized from it. District
-            // platforms keep their length and are not populated below.
-            if (!platform.isDistrict) {
-	            platform.length = Random.Range(minPlatformLength, maxPlatformLength);
-            }
+            // Drawn before the building and the secondaries, which are sized from it. A district
+            // platform is given its own length by setAsDistrict below.
+            platform.length = Random.Range(minPlatformLength, maxPlatformLength);
             platform.randomizeBuilding();
             if (platform.isBuilding) 
             {
