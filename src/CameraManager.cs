@@ -510,7 +510,7 @@ public class CameraManager : MonoBehaviour
             if ( justHitABuilding )
             {
                 // A hit while airborne starts fall mode; landing clears it.
-                mFallFromBuilding = isGrounded ? false : true;
+                mFallFromBuilding = !isGrounded;
 
                 if (isGrounded)
                 {

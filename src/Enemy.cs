@@ -64,8 +64,7 @@ public class Enemy : Debriable
         }
         else // the first child must be the big parent gameobject
         {
-            var t = base.transform.GetChild(0);
-            ComponentExtensions.Deactivate(t);
+            transform.GetChild(0).Deactivate();
         }
     }
 
@@ -261,7 +260,7 @@ public class Enemy : Debriable
             m_constantForce.force = force;
         }
         // Starts the run animation and the speed check only once after a run is requested.
-        if (isRunning && runningToLaunch && animator && isRunning && runningToLaunch)
+        if (isRunning && runningToLaunch && animator)
         {
             if (useTutorialMoveAnimation)
                 animator.Play("MoveAnimationForTutorial");

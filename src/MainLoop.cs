@@ -634,7 +634,6 @@ public class MainLoop : GenericSingleton<MainLoop>
         player.m_JumpPower = power * 0.7f;
         jumpNow();
         CrossPlatformInputManager.SetButtonUp("Jump");
-        float fadeDuration = 0.5f;
         fadeOverlay.gameObject.SetActive(true);
         yield return StartCoroutine(shutterOpenAnim(false));
         player.m_JumpPower = power;
@@ -967,7 +966,7 @@ public class MainLoop : GenericSingleton<MainLoop>
 
     public int calculateMeters()
     {
-        Vector3 position = player_transform.transform.position;
+        Vector3 position = player_transform.position;
 
         // Distance is x progress, plus the length of every finished vertical leg, plus the current
         // vertical leg if there is one. With spawn x 0 (first meter −1), x 50, 30 banked and 10 on
@@ -977,7 +976,7 @@ public class MainLoop : GenericSingleton<MainLoop>
 
     public int calculateMetersXOnly()
     {
-        return (int)(player_transform.transform.position.x - meterTextFirstMeter);
+        return (int)(player_transform.position.x - meterTextFirstMeter);
     }
 
     public void jumpNow()
@@ -1217,7 +1216,7 @@ public class MainLoop : GenericSingleton<MainLoop>
         {
             PlayerDataManager.playerData.HighScore = score;
             isHighScore = true;
-            UM_GameServiceManager.Instance.SubmitScore("SlashrunLeaderboard", (long)score, 0L);
+            UM_GameServiceManager.Instance.SubmitScore("SlashrunLeaderboard", score, 0L);
         }
 
         if(DistrictManager.displayedCurrentDistrict() > PlayerDataManager.playerData.HighestDistrict)
@@ -1373,7 +1372,7 @@ public class MainLoop : GenericSingleton<MainLoop>
 				// The rain object is created once and reused across runs.
 				if ( rainEffect == null)
 				{
-					GameObject effectRain = (GameObject) Instantiate(Config.Instance.RainVfx, wheatherManager.gameObject.transform);
+					GameObject effectRain = Instantiate(Config.Instance.RainVfx, wheatherManager.gameObject.transform);
                     rainEffect = effectRain.GetComponent<RainEffect>();
 				}
 
@@ -1405,7 +1404,7 @@ public class MainLoop : GenericSingleton<MainLoop>
             {
                 if (snowEffect == null)
                 {
-                    snowEffect = (GameObject)Instantiate(Config.Instance.SnowVfx, wheatherManager.gameObject.transform);
+                    snowEffect = Instantiate(Config.Instance.SnowVfx, wheatherManager.gameObject.transform);
                 }
 
                 snowEffect.SetActive(withSnow);

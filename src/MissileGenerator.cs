@@ -20,9 +20,9 @@ public class MissileGenerator : MonoBehaviour
     {
         // Random point within spawnDistance of the world origin, not of this generator.
         Vector3 pos = Random.insideUnitSphere * spawnDistance;
-        var prefab = prefab_Missiles[Random.Range(0, prefab_Missiles.Length)] as GameObject;
+        var prefab = prefab_Missiles[Random.Range(0, prefab_Missiles.Length)];
 
-        GameObject ret = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject ret = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         Transform t = ret.transform;
         t.parent = transform;
         Missile m = ret.GetComponent<Missile>();

@@ -31,15 +31,15 @@ public class SpeedArrow : MonoBehaviour
             GenericSingleton<MainLoop>.Instance.playerJustRunOnSpeedArrows();
 
             // Spawn particles on player
-            UnityEngine.Transform target = other.transform;
-            UnityEngine.Vector3 pos = target.position;
+            Transform target = other.transform;
+            Vector3 pos = target.position;
             pos.y += 1.0f;
 
-            UnityEngine.Vector3 vecOffset = new UnityEngine.Vector3(0, 0, 2);
+            Vector3 vecOffset = new Vector3(0, 0, 2);
             // The effect sits 1 unit above the player and 2 units ahead along the player's facing.
             pos = pos + target.rotation * vecOffset;
 
-            UnityEngine.GameObject effect = Object.Instantiate( GenericSingleton<Config>.Instance.Prefabs.prefab_SpeedArrowVFX, pos, target.rotation, other.transform );
+            GameObject effect = Object.Instantiate( GenericSingleton<Config>.Instance.Prefabs.prefab_SpeedArrowVFX, pos, target.rotation, other.transform );
             // Reparented to the arrow, so the effect moves with the arrow and not with the player.
             effect.transform.parent = transform;
         }
