@@ -637,7 +637,7 @@ public class CameraManager : MonoBehaviour
     public void speedBoostEffect()
     {
         Camera gameCamera = GenericSingleton<MainLoop>.Instance.gameCamera;
-        float cpuVar = gameCamera.fieldOfView;
+        float fov = gameCamera.fieldOfView;
         // With an initFov of 60, the FOV rises to 63 over 0.4 s, returns over 0.8 s, then is set
         // exactly.
         float finalFov = initFov*1.05f;
@@ -648,11 +648,11 @@ public class CameraManager : MonoBehaviour
         DOTween.Kill( "BoostCamEffect", false );
         DOTween.Sequence().AppendCallback(delegate {
 
-            DOTween.To(() => cpuVar, x => cpuVar = x, finalFov, durationIn).OnUpdate(() => { gameCamera.fieldOfView = cpuVar; }).SetId("BoostCamEffect");
+            DOTween.To(() => fov, x => fov = x, finalFov, durationIn).OnUpdate(() => { gameCamera.fieldOfView = fov; }).SetId("BoostCamEffect");
         
         }).SetEase( Ease.InOutSine ).AppendInterval(durationIn).AppendCallback(delegate {
 
-            DOTween.To(() => cpuVar, x => cpuVar = x, initFov, durationOut).OnUpdate(() => { gameCamera.fieldOfView = cpuVar; }).SetId("BoostCamEffect");
+            DOTween.To(() => fov, x => fov = x, initFov, durationOut).OnUpdate(() => { gameCamera.fieldOfView = fov; }).SetId("BoostCamEffect");
         
         }).SetEase( Ease.InOutSine ).AppendInterval(durationOut).AppendCallback(delegate {
 

@@ -23,7 +23,7 @@ public class Debriable : MonoBehaviour
     /// <param name="delayScaleOut">True if the slice should Scaled Out , if it is not true</param>
     public void SetAsDebris(bool delayScaleOut = true)
     {
-        // Set before anything else so the delayed callback in setAsDebrisAfterDeday, which checks
+        // Set before anything else so the delayed callback in setAsDebrisAfterDelay, which checks
         // isDebris, will not convert this piece a second time.
         isDebris = true;
 
@@ -45,14 +45,14 @@ public class Debriable : MonoBehaviour
         programScaleOut(delayScaleOut);
     }
 
-    public int prevRandIdForDestorying;
+    public int prevIdForDestroying;
 
     public void programScaleOut(bool delayScaleOut)
     {
         Sequence seq;
         // Cancels any scale-out scheduled earlier, so calling this again restarts the timer
         // instead of stacking two destroy sequences.
-        DOTween.Kill(prevRandIdForDestorying.ToString(), false);
+        DOTween.Kill(prevIdForDestroying.ToString(), false);
         // With a delay the piece lingers 5 to 7 seconds before shrinking; without it the shrink
         // starts at once.
         float delay = (delayScaleOut) ? 5f + UnityEngine.Random.Range(0, 2f) : 0;
@@ -89,15 +89,15 @@ public class Debriable : MonoBehaviour
             });
         // The id is this piece's own (even here, odd for the delayed conversion), so a Kill by id
         // cancels no other piece's sequence.
-        prevRandIdForDestorying = GetInstanceID() * 2;
-        seq.SetId(prevRandIdForDestorying.ToString());
+        prevIdForDestroying = GetInstanceID() * 2;
+        seq.SetId(prevIdForDestroying.ToString());
     }
 
-    public void setAsDebrisAfterDeday()
+    public void setAsDebrisAfterDelay()
     {
         // Cancels the pending conversion scheduled by an earlier call, keeping at most one per
         // piece.
-        DOTween.Kill(prevRandIdForSettingAsDebris.ToString(), false);
+        DOTween.Kill(prevIdForSettingAsDebris.ToString(), false);
         float delay = 5f + UnityEngine.Random.Range(0, 2f);
 
         Sequence seq = DOTween.Sequence()
@@ -113,11 +113,11 @@ public class Debriable : MonoBehaviour
                     SetAsDebris(false);
                 }
             });
-        prevRandIdForSettingAsDebris = GetInstanceID() * 2 + 1;
-        seq.SetId(prevRandIdForSettingAsDebris.ToString());
+        prevIdForSettingAsDebris = GetInstanceID() * 2 + 1;
+        seq.SetId(prevIdForSettingAsDebris.ToString());
     }
 
-    public int prevRandIdForSettingAsDebris;
+    public int prevIdForSettingAsDebris;
 
     public int Frags_MainHit = 15;
     public int Frags_SubHit = 1;
@@ -165,8 +165,8 @@ public class Debriable : MonoBehaviour
         // Stops tweens on the transform, such as the scale-out, and this piece's sequences, so none
         // keep running on a destroyed object.
         transform.DOKill(); //kill all tween if killed
-        DOTween.Kill(prevRandIdForDestorying.ToString(), false);
-        DOTween.Kill(prevRandIdForSettingAsDebris.ToString(), false);
+        DOTween.Kill(prevIdForDestroying.ToString(), false);
+        DOTween.Kill(prevIdForSettingAsDebris.ToString(), false);
     }
 
 

@@ -12,8 +12,8 @@ public class DirectionTrigger : MonoBehaviour
     private List<int> allPreviousTrigged = new List<int>();
     private Transform m_transform;
     bool asTriggedPlayer;
-    static readonly string thirdPersonTag = "ThirdPersonController";
-    static readonly string enemyTag = "Enemy";
+    static readonly string thirdPersonName = "ThirdPersonController";
+    static readonly string enemyName = "Enemy";
     public bool isVertical = false;
 
     void Start()
@@ -49,11 +49,11 @@ public class DirectionTrigger : MonoBehaviour
     void checkTurnIfReady(Collider other)
     {
         // Matched by object name, not by tag, so renaming the player object disables the turn.
-        if (!asTriggedPlayer && other.name == thirdPersonTag)
+        if (!asTriggedPlayer && other.name == thirdPersonName)
         {
             turnIfReady(other.gameObject, true);
         }
-        else if (other.name.Contains(enemyTag))
+        else if (other.name.Contains(enemyName))
         {
             turnIfReady(other.gameObject, false);
         }

@@ -6,7 +6,7 @@ using DG.Tweening;
 /// </summary>
 public class DistrictTrigger : MonoBehaviour
 {
-    static readonly string thirdPersonTag = "ThirdPersonController";
+    static readonly string thirdPersonName = "ThirdPersonController";
     bool asTriggedPlayer;
 
     void Start()
@@ -22,7 +22,7 @@ public class DistrictTrigger : MonoBehaviour
     {
         // Fires once per trigger; name matching means only the object named ThirdPersonController
         // starts a district.
-        if (!asTriggedPlayer && other.name == thirdPersonTag)
+        if (!asTriggedPlayer && other.name == thirdPersonName)
         {
             asTriggedPlayer = true;
             changeDistrict();

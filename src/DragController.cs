@@ -26,8 +26,8 @@ public class DragController : UIPanel,  IBeginDragHandler, IDragHandler, IEndDra
 	// Called by a BaseInputModule when a drag is happening.
 	public void OnDrag(PointerEventData eventData){
 		// The first two drag events of each gesture are ignored; OnEndDrag resets the count.
-		if(i < 2 ){
-			i ++;
+		if(dragEventCount < 2 ){
+			dragEventCount ++;
 			return;
 		}
 		dirSign = (Input.mousePosition.x > prevPos.x)? -1 : 1;
@@ -35,20 +35,20 @@ public class DragController : UIPanel,  IBeginDragHandler, IDragHandler, IEndDra
 		prevPos = eventData.position;
 	}
 
-	private int i = 0;
+	private int dragEventCount = 0;
 	
 	// Called by a BaseInputModule when a drag is ended.
 	public void OnEndDrag(PointerEventData eventData){
 		// Distance from the drag start, capped at 300 px, scales the flick: a 150 px drag gives
 		// 0.5, so 50 degrees over half a second.
-		float a = ConvertRange(0,300,0,1, Mathf.Clamp((eventData.position - lastPos ).magnitude, 0, 300));
-		Target.transform.DORotate(new Vector3(0,Target.transform.rotation.eulerAngles.y + 100 * dirSign *a ,0), .5f ,RotateMode.FastBeyond360 ).SetEase(Ease.OutQuint).SetId("MeshRotation").OnComplete(delegate{
+		float flickRatio = ConvertRange(0,300,0,1, Mathf.Clamp((eventData.position - lastPos ).magnitude, 0, 300));
+		Target.transform.DORotate(new Vector3(0,Target.transform.rotation.eulerAngles.y + 100 * dirSign *flickRatio ,0), .5f ,RotateMode.FastBeyond360 ).SetEase(Ease.OutQuint).SetId("MeshRotation").OnComplete(delegate{
 			GenericSingleton<MainLoop>.Instance.IsMainMenu = true;
 			GenericSingleton<MainLoop>.Instance.menuCamera.transform.SetParent(GenericSingleton<MainLoop>.Instance.player.transform);
 			GenericSingleton<MainLoop>.Instance.wheatherManager.gameObject.transform.SetParent(GenericSingleton<MainLoop>.Instance.player.transform);
 		});
 		prevPos = Vector2.zero;
-		i = 0;
+		dragEventCount = 0;
 	}
 
 	public static float ConvertRange(

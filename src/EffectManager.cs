@@ -95,7 +95,7 @@ public class EffectManager : MonoBehaviour {
             colorGradingLayer.hueShift.value = hue;
     }
 
-    void changeFogTin(Color color)
+    void changeFogTint(Color color)
     {
     }
 
@@ -121,7 +121,7 @@ public class EffectManager : MonoBehaviour {
     public void changeColors(int colorIndex)
 	{
 		changeHue (Config.Instance.hues [colorIndex]);
-		changeFogTin (Config.Instance.fogTints [colorIndex]);
+		changeFogTint (Config.Instance.fogTints [colorIndex]);
 	}
 
 	public void changeToRandomSkybox()

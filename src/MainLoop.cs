@@ -737,9 +737,9 @@ public class MainLoop : GenericSingleton<MainLoop>
         {
             menuCamera_transform.Translate(Vector3.right * Time.deltaTime * 0.075f);
 
-            Vector3 CamLootAtPosition = player_transform.position;
-            CamLootAtPosition.y += menu_CameraHeigh;
-            menuCamera_transform.LookAt(CamLootAtPosition);
+            Vector3 camLookAtPosition = player_transform.position;
+            camLookAtPosition.y += menu_CameraHeigh;
+            menuCamera_transform.LookAt(camLookAtPosition);
         }
         if (Time.frameCount % 30 == 0) System.GC.Collect();
     }
@@ -947,9 +947,9 @@ public class MainLoop : GenericSingleton<MainLoop>
         rb.AddForce(force, ForceMode.Impulse);
     }
 
-    public IEnumerator startUnstuckSystemWithDelay(bool withDelday = true)
+    public IEnumerator startUnstuckSystemWithDelay(bool withDelay = true)
     {
-        if (withDelday)
+        if (withDelay)
         {
             unstuckPlayerBlocked = true;
             yield return new WaitForSeconds(3);

@@ -44,12 +44,12 @@ public class PlayerManager : MonoBehaviour
             slashAnimInProgress = true;
 
             //Slashing anim
-            int RandomInt = Random.Range(1, 8);
-            animator.Play("SlashAnimation_" + RandomInt);
+            int slashNumber = Random.Range(1, 8);
+            animator.Play("SlashAnimation_" + slashNumber);
             animator.SetLayerWeight(1, 1f);
 
             //VFX
-            SwooshVfx.DoSwoosh(RandomInt);
+            SwooshVfx.DoSwoosh(slashNumber);
             if (!MainLoop.Instance.IsMainMenu) { ActivateSlashWave(); }
 
             //Delay before ending animation: the slash plays on layer 1

@@ -10,7 +10,7 @@ public class TutorialTrigger : MonoBehaviour {
 	private float trajectoryDelay=0f;
 	private float finalAlpha;
 
-    private static readonly string thirdPersonTag = "ThirdPersonController";
+    private static readonly string thirdPersonName = "ThirdPersonController";
     private static string alphaProperty= "Vector1_44514F82";
 
 	void Start()
@@ -101,7 +101,7 @@ public class TutorialTrigger : MonoBehaviour {
 
 	void OnTriggerEnter(Collider other) {
 		// Matched by object name, not tag. It fires only once until reactivateTrigger.
-		if (!asTriggedPlayer && other.name==thirdPersonTag) {
+		if (!asTriggedPlayer && other.name==thirdPersonName) {
 			asTriggedPlayer=true;
 
 			if (tutorial == GestureTutorialUI.TutoType.Jump1)

@@ -87,17 +87,17 @@ public class VisualEffectManager : GenericSingleton<VisualEffectManager>
             // throws.
             Debriable.SliceCounter[currentSlicedObject]++;
             
-            var currentObjectSlicendSoFar = Debriable.SliceCounter[currentSlicedObject];
+            var currentObjectSlicedSoFar = Debriable.SliceCounter[currentSlicedObject];
             // The count starts at 1, so with the default of 2 only the first debris slice (count
             // 2) spawns fragments.
-            if (currentObjectSlicendSoFar <= NumberOfHitsUntilFragsGetGenerated)
+            if (currentObjectSlicedSoFar <= NumberOfHitsUntilFragsGetGenerated)
             {
                 StartCoroutine(slashObject.generateAttractedOrbs(slashObject.Frags_SubHit, position, false));
             }
             
             // Rewards start at the fifth counted slice: one main plus four debris.
-            if(currentObjectSlicendSoFar >= 5)
-                GenericSingleton<MainLoop>.Instance.StylizedText.RewardSubSlashes(currentObjectSlicendSoFar);
+            if(currentObjectSlicedSoFar >= 5)
+                GenericSingleton<MainLoop>.Instance.StylizedText.RewardSubSlashes(currentObjectSlicedSoFar);
         }
     }
 
