@@ -393,7 +393,6 @@ public class AdsManager : GenericSingleton<AdsManager> {
 		// Screens with a diagonal over 6.5 inches get the tablet ad units, e.g. 1080x1920 at 420
 		// dpi is about 5.2 inches, which counts as a phone.
 		var isTablet = DeviceDiagonalSizeInInches() > 6.5f;
-		var deviceType =isTablet ? "tablet" : "phone"; 
 
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{

@@ -95,7 +95,7 @@ public class GameLoader : MonoBehaviour
 			}).AppendInterval(this.Splash.FadeInTime).AppendCallback(delegate ()
 			{
 				this.StartCoroutine(this.LoadMainGameScene());
-			}).Play<Sequence>();
+			}).Play();
 		}
 		else
 		{

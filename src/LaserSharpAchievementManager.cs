@@ -122,12 +122,12 @@ public class LaserSharpAchievementManager : GenericSingleton<LaserSharpAchieveme
 
         int district = DistrictManager.level;
 
-        // Integer division runs before the float cast, so progress is truncated: district 2 gives
+        // The division is on whole numbers, so progress is truncated: district 2 gives
         // 200 / 3 = 66, not 66.67, and district 4 gives 133, above 100.
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District1.ToString(), (float)(district * 100 / 3));
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District2.ToString(), (float)(district * 100 / 5));
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District3.ToString(), (float)(district * 100 / 9));
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District4.ToString(), (float)(district * 100 / 20));
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District1.ToString(), district * 100 / 3);
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District2.ToString(), district * 100 / 5);
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District3.ToString(), district * 100 / 9);
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.District4.ToString(), district * 100 / 20);
 
         // Misc2 needs a run with zero fragments collected that reached district 3 or more.
         if (MainLoop.Instance.FragmentsCollectedDuringRun == 0 && DistrictManager.level >= 3)
@@ -232,7 +232,7 @@ public class LaserSharpAchievementManager : GenericSingleton<LaserSharpAchieveme
             }
         }
 
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Shop4.ToString(), (float)(playerData.Trails.OwnedSets.Count * 100 / 3));
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Shop4.ToString(), playerData.Trails.OwnedSets.Count * 100 / 3);
 
         int ownedCount = playerData.Weapons.OwnedSets.Count + playerData.Trails.OwnedSets.Count + playerData.Skins.OwnedSets.Count;
         int totalCount = PlayerSetPrefabUnit.GetCustUI.PlayerSkins.Count + PlayerSetPrefabUnit.GetCustUI.Weapons.Count + PlayerSetPrefabUnit.GetCustUI.Trails.Count;
@@ -266,13 +266,13 @@ public class LaserSharpAchievementManager : GenericSingleton<LaserSharpAchieveme
 
         // Integer math as with districts: 7 kills give 700 / 50 = 14 here and 700 / 200 = 3 for
         // Slash3.
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Slash2.ToString(), (float)(enemiesKilled * 100 / 50));
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Slash2.ToString(), enemiesKilled * 100 / 50);
         yield return null;
 
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Slash3.ToString(), (float)(enemiesKilled * 100 / 200));
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Slash3.ToString(), enemiesKilled * 100 / 200);
         yield return null;
 
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Slash4.ToString(), (float)(enemiesKilled * 100 / 1000));
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Slash4.ToString(), enemiesKilled * 100 / 1000);
     }
 
     public void CheckJumpAchievements()
@@ -282,7 +282,7 @@ public class LaserSharpAchievementManager : GenericSingleton<LaserSharpAchieveme
         int jumps = PlayerDataManager.playerData.JumpCounter;
 
         // jumps * 100 / 100 equals jumps, so 40 jumps report 40 for Jump1 and 4 for Jump2.
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Jump1.ToString(), (float)(jumps * 100 / 100));
-        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Jump2.ToString(), (float)(jumps * 100 / 1000));
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Jump1.ToString(), jumps * 100 / 100);
+        Singleton<UM_GameServiceManager>.Instance.IncrementAchievement(EAchievements.Jump2.ToString(), jumps * 100 / 1000);
     }
 }

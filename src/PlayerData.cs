@@ -181,7 +181,7 @@ public class PlayerData
 			// General notifications
 			for (int i = 0; i < dataNotifFrequencies.Length; i++)
 			{
-				UM_NotificationController.Instance.ScheduleLocalNotification("Slashrun", LocalizedText.GetLocalizedText(generalNotifs.PickRandom<string>()), GetAdjustedSeconds(24*60*60*1*dataNotifFrequencies[i]));
+				UM_NotificationController.Instance.ScheduleLocalNotification("Slashrun", LocalizedText.GetLocalizedText(generalNotifs.PickRandom()), GetAdjustedSeconds(24*60*60*1*dataNotifFrequencies[i]));
 			}
 		}
 		else
@@ -197,7 +197,7 @@ public class PlayerData
                 if (randomFormat == 0)
                 {
                     UM_NotificationController.Instance.ScheduleLocalNotification("Slashrun", 
-                        string.Format(LocalizedText.GetLocalizedText(dataNotifs[randomFormat]), $"{HighScore.ToString()}{"m"}"), 
+                        string.Format(LocalizedText.GetLocalizedText(dataNotifs[randomFormat]), $"{HighScore}m"), 
                         GetAdjustedSeconds(time));
                 }
                 else if (randomFormat == 3)
@@ -243,7 +243,7 @@ public class PlayerData
         DateTime weekdayPrio1End = new DateTime(time.Year, time.Month, time.Day, prioHour1End, 0, 0, 0);
         DateTime weekdayPrio2 = new DateTime(time.Year, time.Month, time.Day, prioHour2, 0, 0, 0);
 
-        List<DateTime> list = new List<DateTime>();
+        List<DateTime> list;
 
         if (time.DayOfWeek == DayOfWeek.Saturday || time.DayOfWeek == DayOfWeek.Sunday)
         {
@@ -271,8 +271,8 @@ public class PlayerData
         DateTime closestTime = list.OrderBy(x => Math.Abs((time.Ticks - x.Ticks))).FirstOrDefault();
         int index = list.FindIndex(x => x.Equals(closestTime));
 
-        DateTime begin = new DateTime();
-        DateTime end = new DateTime();
+        DateTime begin;
+        DateTime end;
 
         // An even index is a window start and an odd index is its end. Both lists have even
         // length, so index + 1 always exists.

@@ -16,9 +16,7 @@ public class RateUsTrigger {
 		if (isAppRated)
 			return;
 
-		string appurl = string.Empty;
-
-		appurl = string.Format ("market://details?id={0}", Application.identifier);
+		string appurl = string.Format ("market://details?id={0}", Application.identifier);
 
 
 		MNPopup rateUs = new MNPopup (LocalizedText.GetLocalizedText("Do you like Slashrun?"), string.Empty);
