@@ -428,13 +428,13 @@ public class AdsManager : GenericSingleton<AdsManager> {
 		CheckGDPRConsent();
 	}
 
-	void OnConsentStatusChangedEvent(MoPubBase.Consent.Status arg1, MoPubBase.Consent.Status arg2, bool arg3)
+	void OnConsentStatusChangedEvent(MoPubBase.Consent.Status oldStatus, MoPubBase.Consent.Status newStatus, bool canCollectPersonalInfo)
 	{
 		if (GenericSingleton<AnalyticsManager>.Instance.isReady)
 		{
-			FirebaseAnalytics.LogEvent("Gdpr_status_changed", new Parameter("oldStatus", arg1.ToString()),
-														  new Parameter("newStatus", arg2.ToString()),
-														  new Parameter("canCollectPersonalInfo", arg3.ToString()));
+			FirebaseAnalytics.LogEvent("Gdpr_status_changed", new Parameter("oldStatus", oldStatus.ToString()),
+														  new Parameter("newStatus", newStatus.ToString()),
+														  new Parameter("canCollectPersonalInfo", canCollectPersonalInfo.ToString()));
 		}		
 	}
 
@@ -544,7 +544,7 @@ public class AdsManager : GenericSingleton<AdsManager> {
 		}
 	}
 
-	void OnRewardedVideoReceivedRewardEvent(string adUnitId, string label, float amountStr)
+	void OnRewardedVideoReceivedRewardEvent(string adUnitId, string label, float amount)
 	{		
 		isRewarded = true;
 		Debug.Log("/////////!!!!!!!!!!!!!!!!!!!!!!!////// ReceivedReward");

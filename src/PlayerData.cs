@@ -223,8 +223,8 @@ public class PlayerData
     /// </summary>
     private int GetAdjustedSeconds(float seconds)
     {
-        const int phiHourWeekday = 10;
-        const int phiHourWeekend = 22;
+        const int weekendStartHour = 10;
+        const int dayEndHour = 22;
         const int prioHour1 = 12;
         const int prioHour1End = 14;
         const int prioHour2 = 18;
@@ -233,11 +233,11 @@ public class PlayerData
 
         DateTime time = DateTime.Now.AddSeconds(seconds);
 
-        DateTime weekdayStart = new DateTime(time.Year, time.Month, time.Day, phiHourWeekday, 0, 0, 0);
-        DateTime weekdayEnd = new DateTime(time.Year, time.Month, time.Day, phiHourWeekend, 0, 0, 0);
+        DateTime weekendStart = new DateTime(time.Year, time.Month, time.Day, weekendStartHour, 0, 0, 0);
+        DateTime dayEnd = new DateTime(time.Year, time.Month, time.Day, dayEndHour, 0, 0, 0);
 
         DateTime weekdayPrioStart = new DateTime(time.Year, time.Month, time.Day, prioHourWeekdayStart, 30, 0, 0);
-        DateTime weekdayPrioStart2 = new DateTime(time.Year, time.Month, time.Day, prioHourWeekdayEnd, 30, 0, 0);
+        DateTime weekdayPrioStartEnd = new DateTime(time.Year, time.Month, time.Day, prioHourWeekdayEnd, 30, 0, 0);
 
         DateTime weekdayPrio1 = new DateTime(time.Year, time.Month, time.Day, prioHour1, 0, 0, 0);
         DateTime weekdayPrio1End = new DateTime(time.Year, time.Month, time.Day, prioHour1End, 0, 0, 0);
@@ -249,8 +249,8 @@ public class PlayerData
         {
             list = new List<DateTime>()
             {
-                weekdayStart,
-                weekdayEnd,
+                weekendStart,
+                dayEnd,
             };
         }
         else
@@ -258,11 +258,11 @@ public class PlayerData
             list = new List<DateTime>()
             {
                 weekdayPrioStart,
-                weekdayPrioStart2,
+                weekdayPrioStartEnd,
                 weekdayPrio1,
                 weekdayPrio1End,
                 weekdayPrio2,
-                weekdayEnd,
+                dayEnd,
             };
         }
 
