@@ -12,9 +12,8 @@ public class ContinueUI : UIPanel {
     private Vector3 timerCircleScale;
 
     public void OnPanelActivate() {
-        string currentScoreString;
         var metersRan = GenericSingleton<MainLoop>.Instance.calculateMeters();
-        currentScoreString = metersRan.ToString();
+        string currentScoreString = metersRan.ToString();
 
         // Both score tweens last 2 s and each raises the start and stop events, so each event
         // fires twice.
@@ -42,7 +41,7 @@ public class ContinueUI : UIPanel {
         CanvasGroup timerCg = TimerCircle.GetComponent<CanvasGroup>();
         timerCg.interactable = true;
         TimerImage.DOFillAmount(1f, duration);
-        TimerText.SetText(5);
+        TimerText.SetText(duration);
 
         timerCircleScale = TimerCircle.localScale;
         // Each of the five loops runs the callback first and then waits 1 s. The text goes 4, 3,
@@ -56,7 +55,7 @@ public class ContinueUI : UIPanel {
                      });
 
                  // The count lives only in TimerText, which is read back on every tick. It must
-                 // hold a number, seeded by SetText(5).
+                 // hold a number, seeded by SetText(duration).
                  TimerText.SetText(TimerText.text.ToInt() - 1);
                  MMVibrationManager.Haptic(HapticTypes.LightImpact);
 

@@ -366,8 +366,7 @@ public class CustomizationUI : SlideInOutUI
 					PlayerManager pM = GenericSingleton<MainLoop>.Instance.player.GetComponent<PlayerManager>();
 					pM.playerSword.GetComponent<MeshFilter>().sharedMesh = originMesh.sharedMesh;
 
-					Material material = pM.playerSword.GetComponent<MeshRenderer>().sharedMaterial;
-					material = originRenderer.sharedMaterial;
+					Material material = originRenderer.sharedMaterial;
 					pM.playerSword.GetComponent<MeshRenderer>().sharedMaterial = material;
 
 					switch (customUnit.GetLevel())

@@ -115,9 +115,8 @@ public class OptionsUI : SlideInOutUI
     {
         MMVibrationManager.Haptic(HapticTypes.Selection);
 
-        var appurl = string.Empty;
         // This is the store page for the app's own bundle identifier.
-        appurl = string.Format("market://details?id={0}", Application.identifier);
+        var appurl = string.Format("market://details?id={0}", Application.identifier);
         // "Yes" opens the store page. "No" leads to a second popup that offers a feedback mail.
         var s = new MNPopup(LocalizedText.GetLocalizedText("Do you like Slashrun?"), string.Empty);
         s.AddAction(LocalizedText.GetLocalizedText("No"), () =>
