@@ -352,7 +352,7 @@ public class MainScene
         options.LikeUsLink = "https://social.example/rooftop-runner";
         options.SolvenixLogoLink = "https://studio.example";
         Label("Title", options.transform, "OPTIONS");
-        options.SoundOffTOggle = Toggle("SoundOff", options.transform, options, "OnToggleSound");
+        options.SoundOffToggle = Toggle("SoundOff", options.transform, options, "OnToggleSound");
         options.MusicOffToggle = Toggle("MusicOff", options.transform, options, "OnToggleMusic");
         options.VibrationOffToggle = Toggle("VibrationOff", options.transform, options, "OnToggleVibration");
         options.GraphicQuality = Label("GraphicQuality", options.transform);

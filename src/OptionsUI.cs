@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class OptionsUI : SlideInOutUI
 {
     [Header("Toggles")]
-    public Toggle SoundOffTOggle;
+    public Toggle SoundOffToggle;
     public Toggle MusicOffToggle;
     public Toggle VibrationOffToggle;
 
@@ -32,7 +32,7 @@ public class OptionsUI : SlideInOutUI
     public void Init()
     {
         // The toggles mean "off", so each one shows the inverse of the stored "on" flag.
-        SoundOffTOggle.isOn = !PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Sound];
+        SoundOffToggle.isOn = !PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Sound];
         MusicOffToggle.isOn = !PlayerDataManager.playerData.AudioLayerToggle[LaserSharpAudioController.EAudioLayer.Music];
         VibrationOffToggle.isOn = !PlayerDataManager.playerData.IsVibrationOn;
 
@@ -118,8 +118,8 @@ public class OptionsUI : SlideInOutUI
         // This is the store page for the app's own bundle identifier.
         var appurl = string.Format("market://details?id={0}", Application.identifier);
         // "Yes" opens the store page. "No" leads to a second popup that offers a feedback mail.
-        var s = new MNPopup(LocalizedText.GetLocalizedText("Do you like Slashrun?"), string.Empty);
-        s.AddAction(LocalizedText.GetLocalizedText("No"), () =>
+        var rateUs = new MNPopup(LocalizedText.GetLocalizedText("Do you like Slashrun?"), string.Empty);
+        rateUs.AddAction(LocalizedText.GetLocalizedText("No"), () =>
         {
             var popup = new MNPopup(LocalizedText.GetLocalizedText("Do you want to tell us why?"), string.Empty);
             // There is no callback, so choosing "No" here does nothing further.
@@ -131,8 +131,8 @@ public class OptionsUI : SlideInOutUI
             });
             popup.Show();
         });
-        s.AddAction(LocalizedText.GetLocalizedText("Yes"), () => { Application.OpenURL(appurl); });
-        s.Show();
+        rateUs.AddAction(LocalizedText.GetLocalizedText("Yes"), () => { Application.OpenURL(appurl); });
+        rateUs.Show();
     }
 
     public void OnClickLikeUs()

@@ -73,13 +73,13 @@ public class StylizedTextUI : MonoBehaviour
         }).SetId("TriggerTextAfterDelay");
     }
 
-    public void RewardSlashCombo(int x)
+    public void RewardSlashCombo(int comboCount)
     {
         if (rewardTextEnabled)
         {
             rewardSlashComboInProgress = true;
             // The count is prefixed to the localized suffix, e.g. 5 gives "5x COMBO".
-            TriggerTextAfterDelay(x + LocalizedText.GetLocalizedText("x COMBO"), 1f);
+            TriggerTextAfterDelay(comboCount + LocalizedText.GetLocalizedText("x COMBO"), 1f);
         }
     }
 
