@@ -61,8 +61,7 @@ public class DistrictManager
 
         // Capped at 1 but not floored, so meters before the start give a negative value; equal
         // start and end divide by zero.
-        var val = Mathf.Min(1f, ((float)meters - fromMeters) / (endMeters - fromMeters));
-        return val;
+        return Mathf.Min(1f, ((float)meters - fromMeters) / (endMeters - fromMeters));
     }
 
     public static void initialize()
@@ -107,7 +106,7 @@ public class DistrictManager
     {
         // True once posx reaches the next district boundary, for example 2.0 district lengths with
         // build level 2.
-        return (Mathf.FloorToInt(posx / districtDistance) >= build_level) ? true : false;
+        return Mathf.FloorToInt(posx / districtDistance) >= build_level;
     }
 
     public static void changeLevel(LevelSegment seg)
@@ -295,7 +294,7 @@ public class DistrictManager
     {
         // Only reached when callers skip their own cap; it then returns one fewer than the length.
         if (x > length) x = length - 1;
-        var all = new System.Collections.Generic.List<int>(length);
+        var all = new List<int>(length);
         for (int i = 0; i < length; i++) all.Add(i);
         var rta = new int[x];
         for (int i = 0; i < x; i++)

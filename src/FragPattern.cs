@@ -220,7 +220,7 @@ public class FragPattern : MonoBehaviour
             // above the last repetition built, or megaList[r] is out of range.
             if (r > currentRepetition)
             {
-                GameObject lastMegaForPattern = (GameObject)Instantiate(Config.Instance.Prefabs.prefab_Mega, pos, Quaternion.identity);
+                GameObject lastMegaForPattern = Instantiate(Config.Instance.Prefabs.prefab_Mega, pos, Quaternion.identity);
                 lastMegaForPattern.transform.parent = m_transform;
                 lastMegaForPattern.layer = gameObjectLayer;
                 megaList.Add(lastMegaForPattern.transform);
@@ -299,7 +299,7 @@ public class FragPattern : MonoBehaviour
 
     public IEnumerator createStar(int value, Vector3 pos, Transform currentMega, string name = null)
     {
-        GameObject star = (GameObject)Instantiate(
+        GameObject star = Instantiate(
             Config.Instance.Prefabs.prefab_Currency,
             pos,
             Quaternion.identity);

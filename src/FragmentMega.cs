@@ -25,7 +25,6 @@ public class FragmentMega : Fragment {
                     currentFragment.playAttractToPlayerAnim();
                 }
             }
-            itemsInside = null;
 
             // Text shows only above 25 fragments; "!" is added from 40 upward.
             if (itemsInsideLength > 25) {

@@ -142,7 +142,7 @@ public class LevelBuilder : MonoBehaviour
 			// The block is scaled to zero so nothing shows but the line is still filled.
 			go.transform.localScale = new Vector3(0, 0, 0);
 
-			BoxCollider bc = (BoxCollider) go.GetComponent<BoxCollider>();
+			BoxCollider bc = go.GetComponent<BoxCollider>();
 			if(bc){
 				bc.isTrigger = false;
 			}

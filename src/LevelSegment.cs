@@ -181,7 +181,7 @@ public class LevelSegment : MonoBehaviour
             pos.y = (int)Random.Range(minPlatformY, maxPlatformY);
         }
 
-        GameObject gameObject;
+        GameObject go;
 
         int platformNb = 0;
         
@@ -294,16 +294,16 @@ public class LevelSegment : MonoBehaviour
             }
             
 
-            gameObject = Instantiate(GenericSingleton<Config>.Instance.Prefabs.prefab_Platform, pos, Quaternion.identity);
+            go = Instantiate(GenericSingleton<Config>.Instance.Prefabs.prefab_Platform, pos, Quaternion.identity);
 
-            gameObject.layer = this.gameObjectLayer;
+            go.layer = this.gameObjectLayer;
             
-            Transform go_transform = gameObject.transform;
+            Transform go_transform = go.transform;
             go_transform.parent = transform;
             platformNb++;
             go_transform.name = "Platform " + platformNb;
 
-            var platform = gameObject.GetComponent<Platform>();
+            var platform = go.GetComponent<Platform>();
             
             // These casts pick among the first three and the first four SideType values, so they
             // depend on the declaration order of that enum.
@@ -733,18 +733,18 @@ public class LevelSegment : MonoBehaviour
             if(isWarpSegment)
             {
                 previousWasWarp = true;
-                gameObject = Instantiate(
+                go = Instantiate(
                     GenericSingleton<Config>.Instance.Prefabs.prefab_Warp, 
                     pos,
                     Quaternion.identity);
 
-                gameObject.transform.parent = transform;
+                go.transform.parent = transform;
                 
-                gameObject.layer = this.gameObjectLayer;
+                go.layer = this.gameObjectLayer;
                 
-                gameObject.transform.rotation = Quaternion.Euler(90,gameObject.transform.rotation.y,gameObject.transform.rotation.z);
+                go.transform.rotation = Quaternion.Euler(90,go.transform.rotation.y,go.transform.rotation.z);
 
-                var warp = gameObject.GetComponent<Warp>();
+                var warp = go.GetComponent<Warp>();
                 
                 if (warp)
                 {
@@ -752,7 +752,7 @@ public class LevelSegment : MonoBehaviour
                 	// after.
                 	size = warp.calculateSize();
 	                pos.x += size.x / 2;
-	                gameObject.transform.position = pos;
+	                go.transform.position = pos;
 	                
 	                pos.x += size.x / 2;
                 }
@@ -775,20 +775,19 @@ public class LevelSegment : MonoBehaviour
                     pos.x += carsJumpPosOffset / 2;
                 }
                 
-                GameObject carsJump = null;
-                var prefab = (GenericSingleton<Config>.Instance.Prefabs).prefab_CarLane;
-                carsJump = Instantiate(prefab, pos, Quaternion.identity) as GameObject;
-                var transform = carsJump.transform;
-                transform.parent = this.transform;
+                var prefab = GenericSingleton<Config>.Instance.Prefabs.prefab_CarLane;
+                GameObject carsJump = Instantiate(prefab, pos, Quaternion.identity);
+                var laneTransform = carsJump.transform;
+                laneTransform.parent = transform;
                 
                 CarLane lane = carsJump.GetComponent<CarLane>();
-                if ((bool) lane) {
+                if (lane) {
 	                lane.lineDepth = 60;
 	                lane.maxNblevels = 1;
-	                Vector3 posLane = transform.position;
+	                Vector3 posLane = laneTransform.position;
 	                // The lane is shifted back by half its depth of 60, so it is centred on the
 	                // platform's z.
-	                transform.position = new Vector3(posLane.x,posLane.y,posLane.z - lane.lineDepth / 2);
+	                laneTransform.position = new Vector3(posLane.x,posLane.y,posLane.z - lane.lineDepth / 2);
                 }
 
                 if (tutoIsInProgress) {
@@ -1008,7 +1007,7 @@ public class LevelSegment : MonoBehaviour
 				++e;
 
 			    var enemySpawner = go.GetComponent<EnemySpawner>();
-			    if ((bool) enemySpawner) {
+			    if (enemySpawner) {
 			    	// When tutorial actived, je rend les ennemies non runners
 				    if (!isTutorialPlatform) {
 					    enemySpawner.setEnemiesRunningPercent(enemiesRunningPercent);
@@ -1047,7 +1046,7 @@ public class LevelSegment : MonoBehaviour
 			    o++;
 
 			    var obsSpawner = go.GetComponent<ObstacleSpawner>();
-			    if ((bool) obsSpawner) {
+			    if (obsSpawner) {
 				    obsSpawner.setIsOnBuilding(plt.isBuilding);
 				    DistrictManager.obstacleSpawner(obsSpawner);
 				    if (plt.isVertical) {

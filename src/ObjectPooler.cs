@@ -54,13 +54,13 @@ public class ObjectPooler : GenericSingleton<ObjectPooler>
     {
         // The check is '>', so the container grows to MaxPoolSize + 1 children. With the default
         // 70, a fragment returned at 71 children is destroyed.
-        if(FragmentPoolContainer.transform.childCount > MaxPoolSize)
+        if(FragmentPoolContainer.childCount > MaxPoolSize)
         {
             Destroy(go);
             return;
         }
 
         go.Deactivate();
-        go.transform.SetParent(FragmentPoolContainer.transform);
+        go.transform.SetParent(FragmentPoolContainer);
     }
 }

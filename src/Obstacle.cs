@@ -26,7 +26,7 @@ public class Obstacle : Debriable
             {
                 // In god mode the player stops colliding with this obstacle, so only the first
                 // contact reaches this code.
-                Physics.IgnoreCollision(go.GetComponent<Collider>(), base.GetComponent<Collider>());
+                Physics.IgnoreCollision(go.GetComponent<Collider>(), GetComponent<Collider>());
                 return;
             }
         }
@@ -36,7 +36,7 @@ public class Obstacle : Debriable
             // other player hit knocks the obstacle away.
             if (!isDebris && isDeadly && GenericSingleton<MainLoop>.Instance.IsPlayerRunning)
             {
-                GenericSingleton<MainLoop>.Instance.GameOver((base.gameObject.name.Split(':')[0]));
+                GenericSingleton<MainLoop>.Instance.GameOver(gameObject.name.Split(':')[0]);
             }
             else
             {

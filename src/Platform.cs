@@ -113,7 +113,7 @@ public class Platform : MonoBehaviour
     public void randomizeType()
     {
         // The exclusive upper bound yields 1..Count, matching the 1-based index.
-        PlatformIndex = UnityEngine.Random.Range(1, GenericSingleton<Config>.Instance.Prefabs.prefab_Middles.Count + 1);
+        PlatformIndex = Random.Range(1, GenericSingleton<Config>.Instance.Prefabs.prefab_Middles.Count + 1);
         randomizeMountain();
         randomizeBuilding();
     }
@@ -124,7 +124,7 @@ public class Platform : MonoBehaviour
         // upper bound is exclusive. (p + k) % n + 1 can only equal p when k is n-1, so with at
         // least 3 entries the result always differs from the current index. For example, with n=5
         // and p=2, k=1..3 gives 4, 5 or 1.
-        PlatformIndex = ((PlatformIndex + UnityEngine.Random.Range(1, (nParis - 1))) % nParis) + 1;
+        PlatformIndex = ((PlatformIndex + Random.Range(1, (nParis - 1))) % nParis) + 1;
         randomizeMountain();
         randomizeBuilding();
     }
@@ -132,7 +132,7 @@ public class Platform : MonoBehaviour
     void Randomize()
     {
         // Gives a length from 1 to 9, drawn first so the building decision sees it.
-        length = UnityEngine.Random.Range(1, 10);
+        length = Random.Range(1, 10);
         randomizeType();
     }
 
@@ -202,7 +202,7 @@ public class Platform : MonoBehaviour
     {
         Vector3 firstPosition = transform.position;
 
-        UnityEngine.Object currentSecondaryType;
+        GameObject currentSecondaryType;
         GameObject platform;
 
         // positionning variables
@@ -240,7 +240,7 @@ public class Platform : MonoBehaviour
             currentSecondaryType = GenericSingleton<Config>.Instance.Prefabs.prefab_Sides[PlatformIndex - 1];
         }
 
-        platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity) as GameObject;
+        platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity);
         platform.transform.parent = transform;
 
         Platforms.Add(platform);
@@ -265,7 +265,7 @@ public class Platform : MonoBehaviour
         {
             platform.transform.rotation = Quaternion.Euler(platform.transform.rotation.x, 180, platform.transform.rotation.z);
             // Raised back after placing, so the middles return to the original height.
-            if (ramp1Type == SideType.Down) startPos.y += ramps_height;
+            startPos.y += ramps_height;
         }
         else if (ramp1Type == SideType.TurnRight)
         {
@@ -293,7 +293,7 @@ public class Platform : MonoBehaviour
 
             currentSecondaryType = GenericSingleton<Config>.Instance.Prefabs.prefab_Building;
 
-            platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity) as GameObject;
+            platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity);
             platform.transform.parent = transform;
 
             buildWrapper = platform.GetComponent<BuildingWrapper>();
@@ -318,7 +318,7 @@ public class Platform : MonoBehaviour
                 buildWrapper.buildingWidth = (int) maxDesiredDistance + 2;
 
             // The int Range excludes the max, so the defaults give depths from 20 to 49.
-            buildWrapper.buildingDepth = UnityEngine.Random.Range(buildingMinDepth, buildingMaxDepth);
+            buildWrapper.buildingDepth = Random.Range(buildingMinDepth, buildingMaxDepth);
             buildWrapper.withRooftops = true;
             buildWrapper.isWithPlatform = true;
             buildWrapper.buildIt();
@@ -343,7 +343,7 @@ public class Platform : MonoBehaviour
         {
             currentSecondaryType = GenericSingleton<Config>.Instance.Prefabs.prefab_Building;
 
-            GameObject backPlatform = Instantiate(currentSecondaryType, startPos, Quaternion.identity) as GameObject;
+            GameObject backPlatform = Instantiate(currentSecondaryType, startPos, Quaternion.identity);
             backPlatform.transform.parent = transform;
 
             backBuilding = backPlatform.GetComponent<BuildingWrapper>();
@@ -351,7 +351,7 @@ public class Platform : MonoBehaviour
             backBuilding.noBuildingCollider = true;
             // The back building gets 1.4 to 2 times the floors of a building under the track, so
             // it rises above it.
-            backBuilding.nbFloors = (int)(1.68f * (startPos.y) * UnityEngine.Random.Range(1.4f, 2f));
+            backBuilding.nbFloors = (int)(1.68f * (startPos.y) * Random.Range(1.4f, 2f));
 
             int LengthForBuildingSize;
             if (buildingRampType == BuildingRampType.None)
@@ -364,7 +364,7 @@ public class Platform : MonoBehaviour
             if (maxDesiredDistance > 0 && maxDesiredDistance < backBuilding.buildingWidth)
                 backBuilding.buildingWidth = (int)maxDesiredDistance + 2;
 
-            backBuilding.buildingDepth = UnityEngine.Random.Range(buildingMinDepth, buildingMaxDepth);
+            backBuilding.buildingDepth = Random.Range(buildingMinDepth, buildingMaxDepth);
             backBuilding.withRooftops = false;
             backBuilding.isWithPlatform = false;
             backBuilding.buildIt();
@@ -389,7 +389,7 @@ public class Platform : MonoBehaviour
 
         // Integer half of length, used to pick the middle piece for the hologram. For example, 5
         // gives 2.
-        int half_nb = (int)((float)length / 2);
+        int half_nb = length / 2;
         int iterator = 0;
 
 
@@ -421,7 +421,7 @@ public class Platform : MonoBehaviour
                     currentSecondaryType = GenericSingleton<Config>.Instance.Prefabs.prefab_Middles[PlatformIndex - 1];
             }
 
-            platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity) as GameObject;
+            platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity);
 
             platform.transform.parent = transform;
 
@@ -460,7 +460,7 @@ public class Platform : MonoBehaviour
             Platforms.Add(platform);
 
             // Holo
-            if( iterator == half_nb && withFrontHologram && UnityEngine.Random.Range(0f, 1f) < frontHoloDensity && !isBuilding && ramp2Type != SideType.TurnLeft && ramp2Type != SideType.TurnRight)
+            if( iterator == half_nb && withFrontHologram && Random.Range(0f, 1f) < frontHoloDensity && !isBuilding && ramp2Type != SideType.TurnLeft && ramp2Type != SideType.TurnRight)
             {
                 GameObject holo = GenericSingleton<Config>.Instance.Prefabs.FrontHologramList.PickRandom();
                 GameObject frontHoloInstance = Instantiate(holo);
@@ -522,7 +522,7 @@ public class Platform : MonoBehaviour
             currentSecondaryType = GenericSingleton<Config>.Instance.Prefabs.prefab_Sides[PlatformIndex - 1];
         }
 
-        platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity) as GameObject;
+        platform = Instantiate(currentSecondaryType, startPos, Quaternion.identity);
         platform.transform.parent = transform;
 
         ramp2 = platform;

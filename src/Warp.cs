@@ -30,7 +30,6 @@ public class Warp : Spawner
 
     private void applyForceUp(Collider other)
     {
-        GameObject otherGameObject = other.gameObject;
         if (other.gameObject.CompareTag(playerTag))
         {
             Rigidbody otherRigidbody = other.GetComponent<Rigidbody>();
