@@ -242,7 +242,7 @@ public class DistrictManager
             // Capped to the prefab count so the picker never requests more distinct indexes than
             // exist.
             if (q > max) q = max;
-            enemyIndexes = pickXuniqueIndexFrom1toLength(q, max);
+            enemyIndexes = pickXuniqueIndexFrom0toLength(q, max);
         }
         spw.setAllowedIndexes(enemyIndexes);
 
@@ -274,11 +274,11 @@ public class DistrictManager
             var max = GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles.Count;
             var x = q;
             if (x > max) x = max;
-            obs1Indexes = pickXuniqueIndexFrom1toLength(x, max);
+            obs1Indexes = pickXuniqueIndexFrom0toLength(x, max);
             max = GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles_On_Buildings.Count;
             x = q;
             if (x > max) x = max;
-            obs2Indexes = pickXuniqueIndexFrom1toLength(x, max);
+            obs2Indexes = pickXuniqueIndexFrom0toLength(x, max);
         }
         if (obw.isOnBuilding)
         {
@@ -290,21 +290,20 @@ public class DistrictManager
         }
     }
 
-    private static int[] pickXuniqueIndexFrom1toLength(int x, int length)
+    private static int[] pickXuniqueIndexFrom0toLength(int x, int length)
     {
         // Only reached when callers skip their own cap; it then returns one fewer than the length.
         if (x > length) x = length - 1;
         var all = new List<int>(length);
         for (int i = 0; i < length; i++) all.Add(i);
-        var rta = new int[x];
+        var indexes = new int[x];
         for (int i = 0; i < x; i++)
         {
-            // Drawing without replacement keeps every returned index distinct, despite the name
-            // starting from 0.
-            var ir = UnityEngine.Random.Range(0, all.Count);
-            rta[i] = all[ir];
-            all.RemoveAt(ir);
+            // Drawing without replacement keeps every returned index distinct.
+            var pick = UnityEngine.Random.Range(0, all.Count);
+            indexes[i] = all[pick];
+            all.RemoveAt(pick);
         }
-        return rta;
+        return indexes;
     }
 }

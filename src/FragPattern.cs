@@ -161,7 +161,7 @@ public class FragPattern : MonoBehaviour
     public void buildIt(bool fromEditor)
     {
         Vector3 spawnPoint = m_transform.position;
-        float currentTempValue = spawnPoint.x;
+        float repetitionStartX = spawnPoint.x;
         int currentRepetitionSpacer = repetitionSpacer;
         int spaceValueX = sizeX;
 
@@ -183,11 +183,11 @@ public class FragPattern : MonoBehaviour
 
             for (int c = 0; c < spaceValueX; c++)
             {
-                spawnPoint.x = currentTempValue + c * spaceBtwItems;
+                spawnPoint.x = repetitionStartX + c * spaceBtwItems;
 
                 buildColumn(c, spawnPoint, i);
             }
-            currentTempValue += spaceValueX * spaceBtwItems + currentRepetitionSpacer;
+            repetitionStartX += spaceValueX * spaceBtwItems + currentRepetitionSpacer;
         }
     }
 
@@ -238,7 +238,7 @@ public class FragPattern : MonoBehaviour
 
             if (currentValue > 0)
             {
-                bool ok = false;
+                bool megaPlaced = false;
 
                 for (int v = 0; v < mVertical; v++)
                 {
@@ -251,7 +251,7 @@ public class FragPattern : MonoBehaviour
 
                         // Only the first copy of an X places the mega; the rest become small
                         // fragments.
-                        if (ok && currentValue == 2) currentValue = 1;
+                        if (megaPlaced && currentValue == 2) currentValue = 1;
 
                         if (currentValue == 2)
                         {
@@ -282,7 +282,7 @@ public class FragPattern : MonoBehaviour
                             }
 
                             currentMega.Activate();
-                            ok = true;
+                            megaPlaced = true;
                         }
                         else
                         {
@@ -325,14 +325,14 @@ public class FragPattern : MonoBehaviour
         // column 0 of repetition 0, pack 42 is column 0 of repetition 1, and pack 44 falls on a
         // spacer column, so nothing is built.
         int i = (totalLength - packNb) % (sizeX + repetitionSpacer);
-        int rptt = Mathf.FloorToInt((totalLength - packNb) / (sizeX + repetitionSpacer));
+        int repetitionIndex = Mathf.FloorToInt((totalLength - packNb) / (sizeX + repetitionSpacer));
 
         // With a negative spacer, pack 0 builds nothing.
         if (packNb == 0.0f && repetitionSpacer < 0.0f) return;
 
         if (i < sizeX)
         {
-            buildColumn(i, pos, rptt);
+            buildColumn(i, pos, repetitionIndex);
         }
     }
 

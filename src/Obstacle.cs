@@ -19,10 +19,10 @@ public class Obstacle : Debriable
 
     private void collide(GameObject go)
     {
-        bool playerTag = go.CompareTag("Player");
+        bool hitPlayer = go.CompareTag("Player");
         if (GameLoader.CurrentGameConfig.GodMode)
         {
-            if (playerTag)
+            if (hitPlayer)
             {
                 // In god mode the player stops colliding with this obstacle, so only the first
                 // contact reaches this code.
@@ -30,7 +30,7 @@ public class Obstacle : Debriable
                 return;
             }
         }
-        if (playerTag)
+        if (hitPlayer)
         {
             // Game over requires a deadly, non-debris obstacle while the player is running; any
             // other player hit knocks the obstacle away.

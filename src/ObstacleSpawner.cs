@@ -18,8 +18,8 @@ public class ObstacleSpawner : Spawner
         {
             spawnDone = true;
             Vector3 spawnPos = transform.position;
-            int randomPathIndex = allowedIndexes.PickRandom();
-            Object prefab = (isOnBuilding ? GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles_On_Buildings : GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles)[randomPathIndex];
+            int randomPrefabIndex = allowedIndexes.PickRandom();
+            Object prefab = (isOnBuilding ? GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles_On_Buildings : GenericSingleton<Config>.Instance.Prefabs.prefab_Obstacles)[randomPrefabIndex];
             GameObject ret = Instantiate(prefab, spawnPos, Quaternion.identity) as GameObject;
             ret.transform.parent = transform;
             // The part before ':' is the prefab name, which Obstacle passes to GameOver; the

@@ -119,12 +119,12 @@ public class Platform : MonoBehaviour
     }
     public void randomizeTypeWithDifferentOne()
     {
-        int nParis = GenericSingleton<Config>.Instance.Prefabs.prefab_Middles.Count;
+        int middlesCount = GenericSingleton<Config>.Instance.Prefabs.prefab_Middles.Count;
         // PlatformIndex is 1-based. The offset is drawn from 1 to n-2 because the int Random.Range
         // upper bound is exclusive. (p + k) % n + 1 can only equal p when k is n-1, so with at
         // least 3 entries the result always differs from the current index. For example, with n=5
         // and p=2, k=1..3 gives 4, 5 or 1.
-        PlatformIndex = ((PlatformIndex + Random.Range(1, (nParis - 1))) % nParis) + 1;
+        PlatformIndex = ((PlatformIndex + Random.Range(1, (middlesCount - 1))) % middlesCount) + 1;
         randomizeMountain();
         randomizeBuilding();
     }
