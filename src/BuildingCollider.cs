@@ -51,7 +51,7 @@ public class BuildingCollider : MonoBehaviour
             // a flag already set skips scheduling another delay.
             if (segment.InitiateMerge == false)
             {
-                Sequence seq = DOTween.Sequence().AppendInterval(1.0f).AppendCallback(delegate
+                DOTween.Sequence().AppendInterval(1.0f).AppendCallback(delegate
                 {
                     segment.InitiateMerge = true;
                 });

@@ -130,10 +130,10 @@ public class BuildingWrapper : MonoBehaviour
             __prefabToInstanciate = GenericSingleton<Config>.Instance.Prefabs.BuildingsList.PickRandom();
         }
 
-		mainBuilding = GameObject.Instantiate(__prefabToInstanciate, Vector3.zero, Quaternion.identity) as GameObject;
+		mainBuilding = GameObject.Instantiate(__prefabToInstanciate, Vector3.zero, Quaternion.identity);
 		mainBuilding.transform.parent = transform;
 		mainBuilding.transform.localPosition = Vector3.zero;
-		CScape.BuildingModifier	buildingScript = (mainBuilding.GetComponent(typeof(CScape.BuildingModifier)) as CScape.BuildingModifier);
+		CScape.BuildingModifier	buildingScript = mainBuilding.GetComponent<CScape.BuildingModifier>();
 		
 		// If the prefab has no BuildingModifier, no randomization, props or physics are added.
 		if(buildingScript)
@@ -182,7 +182,7 @@ public class BuildingWrapper : MonoBehaviour
 	public void randomizedBuilding()
 	{
 		//get references to the script
-		CScape.BuildingModifier	buildingScript = (mainBuilding.GetComponent(typeof(CScape.BuildingModifier)) as CScape.BuildingModifier);
+		CScape.BuildingModifier	buildingScript = mainBuilding.GetComponent<CScape.BuildingModifier>();
 		
 		//daylight colours
 		int i = Random.Range(0, nightColors.Length);
@@ -250,7 +250,7 @@ public class BuildingWrapper : MonoBehaviour
 
                 // The spawn position is world space. It is replaced by the local position once the
                 // panel is parented.
-                GameObject tempBarPanel = GameObject.Instantiate(tempPanel, position, Quaternion.identity) as GameObject;
+                GameObject tempBarPanel = GameObject.Instantiate(tempPanel, position, Quaternion.identity);
 
                 tempBarPanel.transform.parent = transform;
                 tempBarPanel.transform.localPosition = position;
@@ -335,7 +335,7 @@ public class BuildingWrapper : MonoBehaviour
                     GenericSingleton<Config>.Instance.Prefabs.prefab_Panel_Random.PickRandom(),  
                     position,
                     Quaternion.identity
-                ) as GameObject;
+                );
 
                 tempPanel.transform.parent = transform;
                 tempPanel.transform.localPosition = position;

@@ -50,8 +50,7 @@ public class CarLane : MonoBehaviour {
         float pos = 0;
         while (pos < lineDepth)
         {
-            Object tempPrefab = prefab_Cars[Random.Range(0, prefab_Cars.Length)];
-            GameObject car = GameObject.Instantiate(tempPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject car = GameObject.Instantiate(prefab_Cars[Random.Range(0, prefab_Cars.Length)], Vector3.zero, Quaternion.identity);
             Car carScript = car.GetComponent<Car>();
 
             float size = carScript.GetComponent<Renderer>().bounds.size.z;
@@ -77,7 +76,7 @@ public class CarLane : MonoBehaviour {
             if (!first && pos > lineDepth / 2f)
             {
                 first = true;
-                Transform firstCarTransform = transform.GetChild(firstCarIndex).transform;
+                Transform firstCarTransform = transform.GetChild(firstCarIndex);
                 firstCarTransform.localPosition = new Vector3(posi, heigth, pos);
             }
 

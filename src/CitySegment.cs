@@ -292,8 +292,8 @@ public class CitySegment : MonoBehaviour
 					Vector3 location = new Vector3(cityRuleArrayX[x].y * 3 + cityRuleArrayX[x].z * 3, 0,
 					                               cityRuleArrayZ[z].y * 3 + cityRuleArrayZ[z].z * 3 - additionalWidth); 			
 					
-					UnityEngine.Object buildingObj = GenericSingleton<Config>.Instance.Prefabs.prefab_Building;
-					GameObject generatedBuilding = Instantiate(buildingObj, location, transform.rotation) as GameObject; 
+					GameObject buildingObj = GenericSingleton<Config>.Instance.Prefabs.prefab_Building;
+					GameObject generatedBuilding = Instantiate(buildingObj, location, transform.rotation); 
 					Transform gbTransform = generatedBuilding.transform;
 					gbTransform.parent = transform;
 					gbTransform.name = string.Format ("Building_ + {0} + _ + {1}", z, x);
@@ -339,10 +339,9 @@ public class CitySegment : MonoBehaviour
 					Vector3 location = new Vector3(cityRuleArrayX[x].y * 3 - (cityRuleArrayX[x].z*3/2), carFirstLaneY, 
 					                               - additionalWidth); 
 					
-					GameObject carLane = null;
-					UnityEngine.Object carLaneObj = GenericSingleton<Config>.Instance.Prefabs.prefab_CarLane;
+					GameObject carLaneObj = GenericSingleton<Config>.Instance.Prefabs.prefab_CarLane;
 					
-					carLane = Instantiate(carLaneObj, location, Quaternion.identity) as GameObject;						
+					GameObject carLane = Instantiate(carLaneObj, location, Quaternion.identity);						
 					
 					Transform carLaneTransform = carLane.transform;						
 					carLaneTransform.parent = transform;

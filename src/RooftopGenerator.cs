@@ -77,7 +77,7 @@ public class RooftopGenerator : MonoBehaviour {
     
 	public void randomizeRooftop (GameObject mainBuilding) {
 
-        var buildingModifier = mainBuilding.GetComponent(typeof(BuildingModifier)) as BuildingModifier;
+        var buildingModifier = mainBuilding.GetComponent<BuildingModifier>();
 
 		// Each offset array gets one zero entry when null or empty, because the corners below read
 		// index 0 unconditionally.

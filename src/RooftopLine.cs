@@ -50,8 +50,7 @@ public enum LineType {
 			
 			//we get a probabily, if the result is less or equal than the density, we create the object
 			if (Random.Range(0f, 1f) <= density) {
-				GameObject obj;
-				obj = Instantiate(toSpawn);
+				GameObject obj = Instantiate(toSpawn);
 
 				float objectScale = 1;
 				RooftopItem rItem = obj.GetComponent<RooftopItem>();

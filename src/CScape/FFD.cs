@@ -38,10 +38,10 @@ namespace CScape
             Bounds bounds = meshOriginal.bounds;
             if (align)
             {
-                LDG.transform.localPosition = new Vector3(gameObject.transform.position.x - ((Vector3)bounds.size).x * 0.5f, gameObject.transform.position.y, gameObject.transform.position.z - ((Vector3)bounds.size).z * 0.5f);
-                RDG.transform.localPosition = new Vector3(gameObject.transform.position.x + ((Vector3)bounds.size).x * 0.5f, gameObject.transform.position.y, gameObject.transform.position.z - ((Vector3)bounds.size).z * 0.5f);
-                LTG.transform.localPosition = new Vector3(gameObject.transform.position.x - ((Vector3)bounds.size).x * 0.5f, gameObject.transform.position.y, gameObject.transform.position.z + ((Vector3)bounds.size).z * 0.5f);
-                RTG.transform.localPosition = new Vector3(gameObject.transform.position.x + ((Vector3)bounds.size).x * 0.5f,gameObject.transform.position.y, gameObject.transform.position.z + ((Vector3)bounds.size).z * 0.5f);
+                LDG.transform.localPosition = new Vector3(gameObject.transform.position.x - bounds.size.x * 0.5f, gameObject.transform.position.y, gameObject.transform.position.z - bounds.size.z * 0.5f);
+                RDG.transform.localPosition = new Vector3(gameObject.transform.position.x + bounds.size.x * 0.5f, gameObject.transform.position.y, gameObject.transform.position.z - bounds.size.z * 0.5f);
+                LTG.transform.localPosition = new Vector3(gameObject.transform.position.x - bounds.size.x * 0.5f, gameObject.transform.position.y, gameObject.transform.position.z + bounds.size.z * 0.5f);
+                RTG.transform.localPosition = new Vector3(gameObject.transform.position.x + bounds.size.x * 0.5f,gameObject.transform.position.y, gameObject.transform.position.z + bounds.size.z * 0.5f);
                 // One-shot, so the handles can be moved freely afterwards.
                 align = false;
             }
@@ -55,13 +55,13 @@ namespace CScape
                 vertices[i] = vertices[i] - new Vector3(bounds.center.x,0, bounds.center.z);
                 // Blends the bottom-edge x mapping into the top-edge one by depth: with size.z 4
                 // and z 1, weight is (1+2)/4 = 0.75.
-                float xTwist = Mathf.LerpUnclamped(Remap(vertices[i].x, ((Vector3)bounds.size).x * -0.5f, ((Vector3)bounds.size).x * 0.5f, LDG.transform.localPosition.x, RDG.transform.localPosition.x), Remap(vertices[i].x, ((Vector3)bounds.size).x * -0.5f, ((Vector3)bounds.size).x * 0.5f, LTG.transform.localPosition.x, RTG.transform.localPosition.x), (vertices[i].z + ((Vector3)bounds.size).z*0.5f)/((Vector3)bounds.size).z);
+                float xTwist = Mathf.LerpUnclamped(Remap(vertices[i].x, bounds.size.x * -0.5f, bounds.size.x * 0.5f, LDG.transform.localPosition.x, RDG.transform.localPosition.x), Remap(vertices[i].x, bounds.size.x * -0.5f, bounds.size.x * 0.5f, LTG.transform.localPosition.x, RTG.transform.localPosition.x), (vertices[i].z + bounds.size.z*0.5f)/bounds.size.z);
                 // Left edge depth, LD to LT; the next line does the right edge.
-                float yTwist = Remap(vertices[i].z, ((Vector3)bounds.size).z*-0.5f, ((Vector3)bounds.size).z * 0.5f, LDG.transform.localPosition.z, LTG.transform.localPosition.z);
-                float zTwist = Remap(vertices[i].z, ((Vector3)bounds.size).z * -0.5f, ((Vector3)bounds.size).z * 0.5f, RDG.transform.localPosition.z, RTG.transform.localPosition.z);
+                float yTwist = Remap(vertices[i].z, bounds.size.z*-0.5f, bounds.size.z * 0.5f, LDG.transform.localPosition.z, LTG.transform.localPosition.z);
+                float zTwist = Remap(vertices[i].z, bounds.size.z * -0.5f, bounds.size.z * 0.5f, RDG.transform.localPosition.z, RTG.transform.localPosition.z);
                 // Blends the two edge depths by x across the width; a zero size.x or size.z
                 // divides by zero.
-                vertices[i] = new Vector3(xTwist, vertices[i].y, Mathf.LerpUnclamped(yTwist, zTwist, (vertices[i].x + ((Vector3)bounds.size).x * 0.5f) / ((Vector3)bounds.size).x));
+                vertices[i] = new Vector3(xTwist, vertices[i].y, Mathf.LerpUnclamped(yTwist, zTwist, (vertices[i].x + bounds.size.x * 0.5f) / bounds.size.x));
             }
             newMesh.vertices = vertices;
             newMesh.triangles = meshOriginal.triangles;
