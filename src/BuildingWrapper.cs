@@ -119,18 +119,18 @@ public class BuildingWrapper : MonoBehaviour
             rooftopGenerator = GetComponent<RooftopGenerator>();
         }
 
-        GameObject __prefabToInstanciate;
+        GameObject prefabToInstantiate;
 
         if (isWithPlatform)
         {
-           __prefabToInstanciate = GenericSingleton<Config>.Instance.Prefabs.BuildingsForPlatformsList.PickRandom();
+           prefabToInstantiate = GenericSingleton<Config>.Instance.Prefabs.BuildingsForPlatformsList.PickRandom();
         }
         else
         {
-            __prefabToInstanciate = GenericSingleton<Config>.Instance.Prefabs.BuildingsList.PickRandom();
+            prefabToInstantiate = GenericSingleton<Config>.Instance.Prefabs.BuildingsList.PickRandom();
         }
 
-		mainBuilding = GameObject.Instantiate(__prefabToInstanciate, Vector3.zero, Quaternion.identity);
+		mainBuilding = GameObject.Instantiate(prefabToInstantiate, Vector3.zero, Quaternion.identity);
 		mainBuilding.transform.parent = transform;
 		mainBuilding.transform.localPosition = Vector3.zero;
 		CScape.BuildingModifier	buildingScript = mainBuilding.GetComponent<CScape.BuildingModifier>();
