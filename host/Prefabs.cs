@@ -71,7 +71,7 @@ class Prefabs
             p.prefab_Middles.Add(Piece("Middle_" + set, 10, 6, set));
             p.prefab_Sides.Add(Piece("Side_" + set, 8, 6, set));
             p.prefab_Ramps.Add(Ramp("Ramp_" + set, 8, 6, track.ramps_height, set));
-            p.prefab_FlatRamps.Add(Piece("FlatRamp_" + set, 10, 6, set));
+            p.prefab_FlatRamps.Add(Ramp("FlatRamp_" + set, 10, 6, track.ramps_height, set));
             p.prefab_Turns.Add(Piece("Turn_" + set, 6, 6, set));
         }
 

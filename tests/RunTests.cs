@@ -65,6 +65,24 @@ public class RunTests
     });
 
     [Fact]
+    public void ARunWithNoInputGoesUpAMountain() => Isolated.Run(static () =>
+    {
+        Session game = Play.Running("mountain", 2);
+        Transform runner = MainLoop.Instance.player.transform;
+        // A mountain built by the level's own code, in the air above the runner, who is put on its start.
+        Platform mountain = Object.Instantiate(Config.Instance.Prefabs.prefab_Platform, runner.position + new Vector3(20, 40, 0), Quaternion.identity).GetComponent<Platform>();
+        mountain.length = 6;
+        mountain.mountainType = Platform.MountainType.Up;
+        mountain.ramp1Type = mountain.ramp2Type = Platform.SideType.NoRamp;
+        mountain.isBuilding = mountain.withBackBuilding = mountain.withFrontHologram = false;
+        mountain.buildIt(false);
+        runner.position = mountain.transform.position + new Vector3(2, 0.5f, 0);
+        game.Wait(5);
+        Assert.True(runner.position.y > mountain.transform.position.y + mountain.ramps_height, $"the runner is held at {runner.position}");
+        Assert.True(MainLoop.Instance.IsPlayerRunning);
+    });
+
+    [Fact]
     public void ASpeedArrowEnabledAgainPushesTheRunnerOnce() => Isolated.Run(static () =>
     {
         Session game = Play.Running("arrow", 3);
