@@ -42,7 +42,7 @@ public enum LineType {
 
 		GameObject toSpawn = null;
 		//here we check wether the type is random or not to store the object to be created
-		for (var i = 0f; i < totalDistance; i = i) {
+		for (var i = 0f; i < totalDistance;) {
 			// With AlwaysTheSame, only the first pick is used for the whole row.
 			if (toSpawn == null || type == LineType.AlwaysRandom) {
 				toSpawn = list.PickRandom();
